@@ -1,0 +1,312 @@
+using Infragistics.Documents.Excel;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace DralaNo
+{
+    /// <summary>
+    /// Static helpers that read a workbook with Infragistics and flatten its cells; every method
+    /// walks all worksheets in workbook order, so multi-sheet files are concatenated.
+    /// </summary>
+    public class BVExcelLoader
+    {
+        /// <summary>
+        /// Convert Excel file into a list of string contains all the non-empty cell values
+        /// </summary>
+        /// <param name="filepath"></param>
+        /// <returns></returns>
+        public static List<string> LoadExcelFile(string filepath)
+        {
+            List<string> fileBackToMongoDBString = new List<string>();
+            Workbook wb = Workbook.Load(filepath);
+
+            foreach (Worksheet excelSheet in wb.Worksheets)
+            {
+                foreach (WorksheetRow dataRow in excelSheet.Rows)
+                {
+                    {
+                        foreach (WorksheetCell dataCell in dataRow.Cells)
+                        {
+                            // Cells with no value and cells whose text is empty are both dropped,
+                            // so the result loses column positions and cannot be mapped back to
+                            // rows.
+                            string cellValue = dataCell.Value?.ToString();
+                            if (!string.IsNullOrEmpty(cellValue))
+                            {
+                                fileBackToMongoDBString.Add(cellValue);
+                            }
+                        }
+                    }
+                }
+            }
+
+            return fileBackToMongoDBString;
+        }
+
+
+        /// <summary>
+        /// Convert Excel file into CSV format including empty cells from left to right, from up to down (reading)
+        ///
+        /// </summary>
+        /// <param name="filepath"></param>
+        /// <param name="seperateChar"></param>
+        /// <returns></returns>
+        public static string ConvertExcelFileIntoCSVIncludingEmptyCells(string filepath, string seperateChar = ",")
+        {
+            List<string> fileBackToMongoDBString = new List<string>();
+
+            Workbook wb = Workbook.Load(filepath);
+
+            StringBuilder currentWholeStringBuilder = new StringBuilder();
+
+            foreach (Worksheet excelSheet in wb.Worksheets)
+            {
+                // Loops only while a column exists at index Count(); the count is taken again
+                // afterwards, so this loop decides nothing about countColumns.
+                WorksheetColumn lastStringColumn = excelSheet.Columns.ElementAtOrDefault(0);
+                while (lastStringColumn != null)
+                {
+                    lastStringColumn = excelSheet.Columns.ElementAtOrDefault(excelSheet.Columns.Count());
+                }
+                // The column count comes from the sheet's column collection, not from the cells in
+                // use, so sheets with few defined columns can cut rows short.
+                int countColumns = excelSheet.Columns.Count();
+
+                int rowsCount = excelSheet.Rows.Count();
+                for (int rowIndex = 0; rowIndex < rowsCount; rowIndex++)
+                {
+                    StringBuilder currentLineStringBuilder = new StringBuilder();
+
+                    for (int currentColumnIndex = 0; currentColumnIndex < countColumns; currentColumnIndex++)
+                    {
+                        // Value is the raw cell value, so numbers and dates come out through
+                        // ToString rather than as the displayed text.
+                        string cellValue = excelSheet.Rows[rowIndex].Cells[currentColumnIndex].Value?.ToString();
+
+                        if (cellValue == null)
+                        {
+                            cellValue = string.Empty;
+                        }
+
+                        currentLineStringBuilder.Append(cellValue);
+                        // The separator follows every value, including the last one, so each line
+                        // ends with the separator; an input of three columns gives "a,b,c," per
+                        // line.
+                        currentLineStringBuilder.Append(seperateChar);
+                    }
+
+                    currentWholeStringBuilder.AppendLine(currentLineStringBuilder.ToString());
+                }
+            }
+
+            return currentWholeStringBuilder.ToString();
+        }
+
+        /// <summary>
+        /// Convert Excel to CSV file, scanning the first row to find the number of columns
+        /// </summary>
+        /// <param name="filepath"></param>
+        /// <param name="seperateChar"></param>
+        /// <returns></returns>
+        public static string ConvertExcelFileIntoWithScanOption(string filepath, string seperateChar = ",", bool willExportToFile = false)
+        {
+            List<string> fileBackToMongoDBString = new List<string>();
+            Workbook wb = Workbook.Load(filepath);
+            StringBuilder currentWholeStringBuilder = new StringBuilder();
+            // A non-comma separator adds a "sep=" first line, which Excel reads as the delimiter
+            // hint; a comma needs no hint.
+            if(seperateChar != ",")
+            {
+                currentWholeStringBuilder.Append($"sep={seperateChar}\n");
+            }
+            foreach (Worksheet excelSheet in wb.Worksheets)
+            {
+                if (excelSheet.Rows.Count() > 0)
+                {
+                    //parse header
+                    int cellsCount = excelSheet.Rows[0].Cells.Count();
+
+                    // Counts the contiguous cells in the first row from index 0; the loop stops at
+                    // the first missing cell and leaves the index two past the last present cell.
+                    WorksheetCell lastStringColumn = excelSheet.Rows[0].Cells.ElementAtOrDefault(0);
+                    int lastStringColumnIndex = 1;
+                    while (lastStringColumn != null)
+                    {
+                        lastStringColumn = excelSheet.Rows[0].Cells.ElementAtOrDefault(lastStringColumnIndex);
+                        lastStringColumnIndex++;
+                    }
+                    // Because of the extra increment, countColumns is one more than the number of
+                    // present header cells, so every line gets one more trailing separator than in
+                    // ConvertExcelFileIntoCSV.
+                    int countColumns = lastStringColumnIndex;
+                    foreach (var currentRow in excelSheet.Rows)
+                    {
+                        StringBuilder currentLineStringBuilder = new StringBuilder();
+
+                        for (int currentColumnIndex = 0; currentColumnIndex < countColumns; currentColumnIndex++)
+                        {
+                            // GetCellText returns the text as formatted in the cell, so numbers
+                            // keep their display format.
+                            string cellValue = currentRow.GetCellText(currentColumnIndex);
+
+                            // Both branches end with the separator; a filled cell just adds its
+                            // text first, so column positions stay aligned.
+                            if (!string.IsNullOrEmpty(cellValue))
+                            {
+                                currentLineStringBuilder.Append(cellValue);
+                                currentLineStringBuilder.Append(seperateChar);
+                            }
+                            else
+                            {
+                                currentLineStringBuilder.Append(seperateChar);
+                            }
+                        }
+                        currentWholeStringBuilder.AppendLine(currentLineStringBuilder.ToString());
+                    }
+                }
+            }
+
+
+            if (willExportToFile)
+            {
+                string extension = Path.GetExtension(filepath);
+                // Replace swaps every occurrence of the extension text in the path, not just the
+                // ending; a path with no extension makes Replace receive an empty string.
+                File.WriteAllText(filepath.Replace(extension, ".csv"), currentWholeStringBuilder.ToString());
+            }
+            return currentWholeStringBuilder.ToString();
+        }
+
+        /// <summary>
+        /// Same as ConvertExcelFileIntoWithScanOption but takes the column count straight from the
+        /// first row's cell collection.
+        /// </summary>
+        public static string ConvertExcelFileIntoCSV(string filepath, string seperateChar = ",", bool willExportToFile = false)
+        {
+            List<string> fileBackToMongoDBString = new List<string>();
+            Workbook wb = Workbook.Load(filepath);
+            StringBuilder currentWholeStringBuilder = new StringBuilder();
+            if (seperateChar != ",")
+            {
+                currentWholeStringBuilder.Append($"sep={seperateChar}\n");
+            }
+
+            foreach (Worksheet excelSheet in wb.Worksheets)
+            {
+                if (excelSheet.Rows.Count() > 0)
+                {
+                    //parse header
+                    int countColumns = excelSheet.Rows[0].Cells.Count();
+                    foreach (var currentRow in excelSheet.Rows)
+                    {
+                        StringBuilder currentLineStringBuilder = new StringBuilder();
+
+                        for (int currentColumnIndex = 0; currentColumnIndex < countColumns; currentColumnIndex++)
+                        {
+                            string cellValue = currentRow.GetCellText(currentColumnIndex);
+
+                            if (!string.IsNullOrEmpty(cellValue))
+                            {
+                                currentLineStringBuilder.Append(cellValue);
+                                currentLineStringBuilder.Append(seperateChar);
+                            }
+                            else
+                            {
+                                currentLineStringBuilder.Append(seperateChar);
+                            }
+                        }
+                        currentWholeStringBuilder.AppendLine(currentLineStringBuilder.ToString());
+                    }
+                }
+            }
+
+
+            if (willExportToFile)
+            {
+                string extension = Path.GetExtension(filepath);
+                // Saves beside the source with a .csv extension, overwriting any file of that
+                // name.
+                File.WriteAllText(filepath.Replace(extension, ".csv"), currentWholeStringBuilder.ToString());
+            }
+            return currentWholeStringBuilder.ToString();
+        }
+
+        public static List<Dictionary<string, string>> LoadExcelFileWithTables(string filepath)
+        {
+
+            // Opens read-only and disposes the stream once the workbook has been read.
+            using (var fs = new FileStream(filepath, FileMode.Open, FileAccess.Read))
+            {
+                return LoadExcelFileWithTables(fs);
+            }
+
+        }
+
+        /// <summary>
+        /// Turns each row after the very first into a dictionary keyed by the header texts of that
+        /// first row.
+        /// </summary>
+        public static List<Dictionary<string, string>> LoadExcelFileWithTables(Stream stream)
+        {
+
+            List<Dictionary<string, string>> returnData = new List<Dictionary<string, string>>();
+
+            Workbook wb = Workbook.Load(stream);
+
+            // rowIndex is not reset per sheet, so only the first sheet's first row is a header;
+            // later sheets' first rows are read as data using those headers.
+            int rowIndex = 0;
+            List<string> headerList = new List<string>();
+            foreach (Worksheet excelSheet in wb.Worksheets)
+            {
+                foreach (WorksheetRow dataRow in excelSheet.Rows)
+                {
+                    Dictionary<string, string> currentTable = new Dictionary<string, string>();
+                    int columnIndex = 0;
+                    foreach (WorksheetCell dataCell in dataRow.Cells)
+                    {
+
+                        if (rowIndex == 0)
+                        {
+                            string cellValue = dataCell.Value?.ToString();
+                            if (!string.IsNullOrEmpty(cellValue))
+                            {
+                                // Empty header cells are skipped, so headerList shifts left past a
+                                // gap and later columns pair with the wrong header, or go out of
+                                // range.
+                                headerList.Add(cellValue);
+                            }
+                        }
+                        else
+                        {
+                            string cellValue = dataCell.Value?.ToString();
+                            if (!string.IsNullOrEmpty(cellValue))
+                            {
+                                // Uses columnIndex against headerList; a data row wider than the
+                                // header list throws, and duplicate header texts throw from
+                                // Dictionary.Add.
+                                currentTable.Add(headerList[columnIndex], cellValue);
+                            }
+                        }
+
+                        columnIndex++;
+
+                    }
+
+                    if (rowIndex > 0)
+                    {
+                        // Rows whose cells are all empty still add an empty dictionary, keeping
+                        // one entry per sheet row.
+                        returnData.Add(currentTable);
+                    }
+                    rowIndex++;
+                }
+            }
+
+            return returnData;
+        }
+    }
+}
