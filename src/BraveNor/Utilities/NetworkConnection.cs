@@ -80,10 +80,5 @@ namespace BraveNor.Utilities
         {
             Disk = 1
         }
-
-        private enum ResourceDisplaytype
-        {
-            Share = 3
-        }
     }
 }
