@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using BraveNor.Utilities;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using Xunit;
+
+namespace DralaNo.Tests
+{
+    public class ExcelTests : IDisposable
+    {
+        public class Item { public string Name { get; set; } public int Qty { get; set; } }
+
+        private static readonly string NL = Environment.NewLine;
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "ExcelTests-" + Guid.NewGuid().ToString("N"));
+
+        public ExcelTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        private static DataTable Fruit()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Name");
+            table.Columns.Add("Qty", typeof(decimal));
+            table.Rows.Add("apple", 3m);
+            table.Rows.Add("pear", 12.5m);
+            table.Rows.Add("kiwi", DBNull.Value);
+            return table;
+        }
+
+        private static string Magic(string path) => BitConverter.ToString(File.ReadAllBytes(path), 0, 2);
+
+        [Fact]
+        public void ExportToExcel_DataTable_XlsxStreamAndXlsFile_ReadBackByHeaders()
+        {
+            string xlsx = Path.Combine(dir, "fruit.xlsx"), xls = Path.Combine(dir, "fruit.xls");
+            BVExcelWriter.ExportToExcel(Fruit(), File.Create(xlsx), "Fruit");
+            BVExcelWriter.ExportToExcel(Fruit(), File.Create(xls), "Fruit", ExcelWorkbookFormat.Excel97_2003);
+
+            Assert.Equal("50-4B", Magic(xlsx)); // zip
+            Assert.Equal("D0-CF", Magic(xls)); // OLE compound file
+            foreach (string path in new[] { xlsx, xls })
+            {
+                var rows = BVExcelLoader.LoadExcelFileWithTables(path);
+                Assert.Equal(3, rows.Count);
+                Assert.Equal(new Dictionary<string, string> { { "Name", "apple" }, { "Qty", "3" } }, rows[0]);
+                Assert.Equal(new Dictionary<string, string> { { "Name", "pear" }, { "Qty", "12.5" } }, rows[1]);
+                Assert.Equal(new Dictionary<string, string> { { "Name", "kiwi" } }, rows[2]);
+            }
+        }
+
+        [Fact]
+        public void ConvertExcelFileIntoCSV_KeepsCellPositions_TrailingSeparator_SepLine()
+        {
+            string path = Path.Combine(dir, "fruit.xlsx");
+            BVExcelWriter.ExportToExcel(Fruit(), File.Create(path), "Fruit");
+
+            Assert.Equal("Name,Qty," + NL + "apple,3," + NL + "pear,12.5," + NL + "kiwi,," + NL,
+                BVExcelLoader.ConvertExcelFileIntoCSV(path));
+            Assert.Equal("sep=;\nName;Qty;" + NL + "apple;3;" + NL + "pear;12.5;" + NL + "kiwi;;" + NL,
+                BVExcelLoader.ConvertExcelFileIntoCSV(path, ";"));
+        }
+
+        [Fact]
+        public void ExportCollectionToExcel_HeadersTableAndFooters_InReadingOrder()
+        {
+            string path = Path.Combine(dir, "items.xlsx");
+            var items = new List<Item> { new Item { Name = "apple", Qty = 3 }, new Item { Name = "pear", Qty = 12 } };
+            var columns = new Dictionary<string, string> { { "Name", "Product" }, { "Qty", "Count" } };
+            var headers = new Dictionary<string, string> { { "Shop", "North" }, { "Date", "2024-05-01" } };
+            var footers = new Dictionary<string, string> { { "Total", "15" } };
+
+            Assert.True(BVExcelWriter.ExportCollectionToExcel(items, columns, File.Create(path), "Items", headers, footers));
+
+            // Each header pair on its own row, then the pairs again two to a row, the table, the footer.
+            Assert.Equal(new[] { "Shop", "North", "Date", "2024-05-01", "Shop", "North", "Date", "2024-05-01",
+                "Product", "Count", "apple", "3", "pear", "12", "Total", "15" }, BVExcelLoader.LoadExcelFile(path));
+        }
+
+        [Fact]
+        public void ExportToExcel_Sheets_TwoSheetsMergedTitleRowsAndNumberFormats()
+        {
+            string path = Path.Combine(dir, "report.xls");
+            var sheets = new List<Sheet>
+            {
+                new Sheet { name = "First", value = "Monthly report" + NL + "A,12.50,x" + NL + NL + "B,7,y" },
+                new Sheet { name = "Second", value = "1,2" },
+            };
+            BVExcelWriter.ExportToExcel(sheets, path, ExcelWorkbookFormat.Excel97_2003, "right");
+
+            Assert.Equal(new[] { "Monthly report", "A", "12.5", "x", "B", "7", "y", "1", "2" }, BVExcelLoader.LoadExcelFile(path));
+
+            using (var stream = File.OpenRead(path))
+            {
+                ISheet first = new HSSFWorkbook(stream).GetSheetAt(0);
+                Assert.Equal("A1:L1", first.GetMergedRegion(0).FormatAsString());
+                Assert.Equal(1, first.NumMergedRegions);
+                Assert.Equal(HorizontalAlignment.Left, first.GetRow(0).GetCell(0).CellStyle.Alignment);
+                Assert.Equal(HorizontalAlignment.Right, first.GetRow(1).GetCell(0).CellStyle.Alignment);
+                Assert.Equal("00.0", first.GetRow(1).GetCell(1).CellStyle.GetDataFormatString());
+                Assert.Equal(12.5, first.GetRow(1).GetCell(1).NumericCellValue);
+            }
+        }
+
+        [Fact]
+        public void ConvertExcelFileIntoWithScanOption_WritesCsvBeside_OneSeparatorMore()
+        {
+            string path = Path.Combine(dir, "fruit.xlsx");
+            BVExcelWriter.ExportToExcel(Fruit(), File.Create(path), "Fruit");
+
+            string csv = BVExcelLoader.ConvertExcelFileIntoWithScanOption(path, ",", true);
+
+            Assert.Equal("Name,Qty,," + NL + "apple,3,," + NL + "pear,12.5,," + NL + "kiwi,,," + NL, csv);
+            Assert.Equal(csv, File.ReadAllText(Path.Combine(dir, "fruit.csv")));
+        }
+
+        [Fact]
+        public void ConvertExcelFileIntoCSVIncludingEmptyCells_UsesDefinedColumns()
+        {
+            string path = Path.Combine(dir, "grid.xls");
+            var book = new HSSFWorkbook();
+            ISheet sheet = book.CreateSheet("Grid");
+            for (int c = 0; c < 3; c++)
+                sheet.SetColumnWidth(c, 4000);
+            sheet.CreateRow(0).CreateCell(0).SetCellValue("a");
+            sheet.GetRow(0).CreateCell(2).SetCellValue(5);
+            sheet.CreateRow(1).CreateCell(1).SetCellValue("b");
+            sheet.CreateRow(2).CreateCell(4).SetCellValue("outside");
+            using (var stream = File.Create(path))
+                book.Write(stream);
+
+            Assert.Equal("a,,5," + NL + ",b,," + NL + ",,," + NL, BVExcelLoader.ConvertExcelFileIntoCSVIncludingEmptyCells(path));
+        }
+
+        [Fact]
+        public void ExportDataTableToCSV_WritesQuotedAndAppends()
+        {
+            string path = Path.Combine(dir, "fruit.csv");
+            string text = "\"Name\",\"Qty\"\n\"apple\",\"3\"\n\"pear\",\"12.5\"\n\"kiwi\",\"\"\n";
+
+            BVExcelWriter.ExportDataTableToCSV(Fruit(), path);
+            Assert.Equal(text, File.ReadAllText(path));
+            BVExcelWriter.ExportDataTableToCSV(Fruit(), path, true);
+            Assert.Equal(text + text, File.ReadAllText(path));
+            BVExcelWriter.ExportDataTableToCSV(Fruit(), path);
+            Assert.Equal(text, File.ReadAllText(path));
+        }
+    }
+}
