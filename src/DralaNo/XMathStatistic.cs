@@ -717,7 +717,7 @@ namespace DralaNo
             SubScript.Add("+", "₊");
             SubScript.Add("-", "₋");
             SubScript.Add("=", "₌");
-            SubScript.Add("n", "\u208F");
+            SubScript.Add("n", "\u2099");
 
             string scriptValue = "";
             char[] characterArray = data.ToCharArray();

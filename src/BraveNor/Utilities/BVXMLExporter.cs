@@ -178,8 +178,8 @@ namespace BraveNor.Utilities
             doc.Root.Add(new XAttribute(XNamespace.Xmlns + "xsi", xsi));
             // XDocument.ToString never writes the declaration, so the declaration text is put in
             // front by hand.
-            return $"<?xml version=\"{version}\" encoding=\"{encoding}\" standalone=\"{standalone}\" ?>"
-            + Environment.NewLine + doc.ToString();
+            return (addDeclaration ? $"<?xml version=\"{version}\" encoding=\"{encoding}\" standalone=\"{standalone}\" ?>"
+            + Environment.NewLine : "") + doc.ToString();
         }
 
         /// <summary>
