@@ -941,10 +941,9 @@ namespace BraveNor.Utilities.SQC
             {
                 weekOrder.Add(d);
             }
-            // The wrap-around days are added in reverse order here, unlike
-            // CalculateNextScheduleByWeekOption. For Wednesday the order ends Tue, Mon, Sun, so
-            // weights for those days differ between the two methods.
-            for (var d = scheduleSetting.WeekStartDay - 1; d >= DayOfWeek.Sunday; d--)
+            // The wrap-around days follow in calendar order, as in CalculateNextScheduleByWeekOption.
+            // For Wednesday the order ends Sun, Mon, Tue.
+            for (var d = DayOfWeek.Sunday; d < scheduleSetting.WeekStartDay; d++)
             {
                 weekOrder.Add(d);
             }
