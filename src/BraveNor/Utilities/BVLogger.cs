@@ -47,7 +47,7 @@ namespace BraveNor.Utilities
         {
             _logName = BVConfigReader.getAppConfigSetting("EventLogName", "Application");
             _sourceName = BVConfigReader.getAppConfigSetting("EventSourceName", "Application");
-            eventIdExtractRegEx = new Regex(@"^(0|[1-9][0-9]+)$ ", RegexOptions.IgnoreCase);
+            eventIdExtractRegEx = new Regex(@"^(0|[1-9][0-9]+)$", RegexOptions.IgnoreCase);
 
         }
         /// <summary>
@@ -58,7 +58,7 @@ namespace BraveNor.Utilities
         {
             _logName = BVConfigReader.getAppConfigSetting("EventLogName", "Application");
             _sourceName = BVConfigReader.getAppConfigSetting("EventSourceName", "Application");
-            eventIdExtractRegEx = new Regex(@"^(0|[1-9][0-9]+)$ ", RegexOptions.IgnoreCase);
+            eventIdExtractRegEx = new Regex(@"^(0|[1-9][0-9]+)$", RegexOptions.IgnoreCase);
         }
         #endregion
         #region window log write methods
