@@ -1,0 +1,83 @@
+// Stands in for iTextSharp 5 and its XMLWorker: the HTML tag processor factory, its img processor and the CSS appliers.
+extern alias lgpl;
+using System.Collections.Generic;
+using iTextSharp.text;
+using iTextSharp.tool.xml.pipeline.html;
+
+namespace iTextSharp.tool.xml.html
+{
+    public static class Tags
+    {
+        public static DefaultTagProcessorFactory GetHtmlTagProcessorFactory()
+        {
+            var factory = new DefaultTagProcessorFactory();
+            factory.AddProcessor("img", new Image());
+            return factory;
+        }
+    }
+
+    public class DefaultTagProcessorFactory
+    {
+        private readonly Dictionary<string, Image> processors = new Dictionary<string, Image>();
+
+        public void RemoveProcessor(string tag)
+        {
+            processors.Remove(tag);
+        }
+
+        public void AddProcessor(string tag, Image processor)
+        {
+            processors[tag] = processor;
+        }
+
+        internal Image GetProcessor(string tag)
+        {
+            Image processor;
+            processors.TryGetValue(tag, out processor);
+            return processor;
+        }
+    }
+
+    public class CssAppliersImpl
+    {
+        internal readonly XMLWorkerFontProvider FontProvider;
+
+        public CssAppliersImpl(XMLWorkerFontProvider fontProvider)
+        {
+            FontProvider = fontProvider;
+        }
+
+        /// <summary>HtmlWorker applies the styles it knows while it parses, so the element comes back as it is.</summary>
+        public IElement Apply(IElement element, Tag tag, HtmlPipelineContext context)
+        {
+            return element;
+        }
+    }
+
+    /// <summary>The img processor: loads the src path or URL.</summary>
+    public class Image
+    {
+        internal CssAppliersImpl Appliers;
+
+        public virtual IList<IElement> End(IWorkerContext ctx, Tag tag, IList<IElement> currentContent)
+        {
+            var list = new List<IElement>(1);
+            string src;
+            if (tag.Attributes.TryGetValue("src", out src) && !string.IsNullOrEmpty(src))
+            {
+                list.Add(new text.Image(lgpl::iTextSharp.text.Image.GetInstance(src)));
+            }
+            return list;
+        }
+
+        protected HtmlPipelineContext GetHtmlPipelineContext(IWorkerContext ctx)
+        {
+            return (HtmlPipelineContext)ctx;
+        }
+
+        protected CssAppliersImpl GetCssAppliers()
+        {
+            return Appliers;
+        }
+    }
+}

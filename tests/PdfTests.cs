@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using BraveNor.Utilities;
+using DralaNo.iTextsharpExtension;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using Xunit;
+using PdfPigDocument = UglyToad.PdfPig.PdfDocument;
+
+namespace DralaNo.Tests
+{
+    public class PdfTests
+    {
+        // Under Mono the generator's first look at System.Web's HostingEnvironment swaps in the web
+        // configuration system, which hides App.config's appSettings from the tests after these;
+        // the swap is made here once and undone.
+        static PdfTests()
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            var original = typeof(ConfigurationManager).GetProperty("ConfigurationSystem", flags)?.GetValue(null);
+            new BVPdfLabelGenerator(1, 1, "", 1);
+            typeof(ConfigurationManager).GetMethod("ChangeConfigurationSystem", flags)?.Invoke(null, new[] { original });
+        }
+
+        private const string Template = "<table><tr><td>#Name</td></tr><tr><td><img src=\"#Barcode\" /></td></tr></table>";
+
+        private static List<ObjectTagValue> Tags(string record, string name, string code) => new List<ObjectTagValue>
+        {
+            new ObjectTagValue { BelongsTo = "Sample", RecordID = record, UniqueRecordID = "U" + record, Tag = "Name", Value = name },
+            new ObjectTagValue { BelongsTo = "Sample", RecordID = record, UniqueRecordID = "U" + record, Tag = "Barcode", Value = code },
+        };
+
+        private static List<ObjectTagValue> TwoRecords() => Tags("R1", "Alpha", "A1").Concat(Tags("R2", "Beta", "B2"))
+            .Concat(new[] { new ObjectTagValue { BelongsTo = "Other", RecordID = "R3", UniqueRecordID = "UR3", Tag = "Name", Value = "Gamma" } }).ToList();
+
+        // Each page's text and its number of images.
+        private static List<Tuple<string, int>> Pages(byte[] pdf)
+        {
+            Assert.NotNull(pdf);
+            using (var doc = PdfPigDocument.Open(pdf))
+                return doc.GetPages().Select(p => Tuple.Create(p.Text, p.GetImages().Count())).ToList();
+        }
+
+        private static string[] TempFiles() => Directory.GetFiles(Path.GetTempPath(), "*.pdf").Concat(Directory.GetFiles(Path.GetTempPath(), "*.gif")).ToArray();
+
+        // The in-memory methods leave their barcode GIFs in the temp folder; the tests remove them.
+        private static byte[] RemovingNewTempFiles(Func<byte[]> make)
+        {
+            var before = TempFiles();
+            try { return make(); }
+            finally { foreach (var f in TempFiles().Except(before)) File.Delete(f); }
+        }
+
+        private static byte[] Png(Color color)
+        {
+            using (var bmp = new Bitmap(4, 4))
+            using (var ms = new MemoryStream())
+            {
+                using (var g = Graphics.FromImage(bmp)) g.Clear(color);
+                bmp.Save(ms, ImageFormat.Png);
+                return ms.ToArray();
+            }
+        }
+
+        [Fact]
+        public void GetPdfLabelByHTMLTemplate_QuantityPagesPerRecordWithBarcodes_CleansTemp()
+        {
+            var before = TempFiles();
+            // R3 has values only for another label type, so it yields no pages.
+            var pdf = new BVPdfLabelGenerator(3, 4, Template, 2)
+                .GetPdfLabelByHTMLTemplate(TwoRecords(), "Sample", new List<string> { "R1", "R3", "R2" }, null);
+
+            var pages = Pages(pdf);
+            Assert.Equal(new[] { "Alpha", "Alpha", "Beta", "Beta" }, pages.Select(p => p.Item1.Trim()));
+            Assert.All(pages, p => Assert.Equal(1, p.Item2));
+            Assert.Empty(TempFiles().Except(before));
+        }
+
+        [Fact]
+        public void GetPdfLabelByHTMLTemplateMemory_UsesTheUnicodeFont()
+        {
+            var tags = TwoRecords();
+            tags[0].Value = "Ωmega";
+            var pdf = RemovingNewTempFiles(() => new BVPdfLabelGenerator(3, 4, Template, 2)
+                .GetPdfLabelByHTMLTemplateMemory(tags, "Sample", new List<string> { "R1", "R2" }, null));
+
+            Assert.Equal(new[] { "Ωmega", "Ωmega", "Beta", "Beta" }, Pages(pdf).Select(p => p.Item1.Trim()));
+            using (var doc = PdfPigDocument.Open(pdf))
+                Assert.Contains("DejaVu", doc.GetPage(1).Letters[0].FontName);
+        }
+
+        [Fact]
+        public void GetPdfLabelByHTMLTemplateMemoryParallel_KeepsTheInputOrder()
+        {
+            var pdf = RemovingNewTempFiles(() => new BVPdfLabelGenerator(3, 4, Template, 2)
+                .GetPdfLabelByHTMLTemplateMemoryParallel(TwoRecords(), "Sample", new List<string> { "UR2", "UR1" }, null));
+
+            var pages = Pages(pdf);
+            Assert.Equal(new[] { "Beta", "Beta", "Alpha", "Alpha" }, pages.Select(p => p.Item1.Trim()));
+            Assert.All(pages, p => Assert.Equal(1, p.Item2));
+        }
+
+        [Fact]
+        public void GetPDFLabelByVariousHTMLTemplate_EachRecordItsOwnTemplate()
+        {
+            var records = new List<Tuple<string, string, List<ObjectTagValue>>>
+            {
+                // A logo whose file is missing leaves an empty src, which yields no image.
+                Tuple.Create("R1", "<p>First#Name</p><img src=\"#BVLogo\" />", Tags("R1", "Alpha", "A1").Concat(new[] { new ObjectTagValue { Tag = "BVLogo", Value = "NoSuchLogo" } }).ToList()),
+                Tuple.Create("R2", "<p>Second#Name</p><img src=\"#Barcode\" />", Tags("R2", "Beta", "B2")),
+            };
+            var pdf = new BVPdfLabelGenerator(3, 4, null, 1).GetPDFLabelByVariousHTMLTemplate(records, "Sample", null);
+
+            var pages = Pages(pdf);
+            Assert.Equal(new[] { "FirstAlpha", "SecondBeta" }, pages.Select(p => p.Item1.Trim()));
+            Assert.Equal(new[] { 0, 1 }, pages.Select(p => p.Item2));
+        }
+
+        [Fact]
+        public void HazardPictograms_FilledFromTheHazardFolder_ImagesWrittenOnce()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "HazardImages");
+            bool made = !Directory.Exists(folder);
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var generator = new BVPdfLabelGenerator(3, 4, "<p>UN#UNNumber #HazardWarning</p><p><img src=\"#HZ1\" /><img src=\"#HZ2\" /><img src=\"#HZ3\" /><img src=\"#HZ4\" /><img src=\"#HZ5\" /><img src=\"#HZ6\" /></p>", 1);
+                generator.GenerateHazardImagesForLabel("GHS02", Png(Color.Red));
+                generator.GenerateHazardImagesForLabel("BlankHazard", Png(Color.White));
+                string ghs02 = Path.Combine(folder, "GHS02.gif");
+                var written = File.ReadAllBytes(ghs02);
+                generator.GenerateHazardImagesForLabel("GHS02", Png(Color.Blue));
+                Assert.Equal(written, File.ReadAllBytes(ghs02));
+
+                var hazards = new List<SampleProductHazard> { new SampleProductHazard { BelongsTo = "Sample", RecordID = "R1", UNNumber = "1993", Severity = "Danger", HZ1 = 2, HZ4 = 2 } };
+                var pages = Pages(generator.GetPdfLabelByHTMLTemplate(TwoRecords(), "Sample", new List<string> { "R1" }, hazards));
+                Assert.Equal("UN1993 Danger", pages.Single().Item1.Trim());
+                Assert.Equal(6, pages.Single().Item2);
+            }
+            finally
+            {
+                if (made) Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ParseHtmlToPDF_RendersTextAndDataUriImage()
+        {
+            string src;
+            using (var bmp = new Bitmap(System.Drawing.Image.FromStream(new MemoryStream(Png(Color.Green)))))
+                src = HtmlHelper.ConvertBitmapToString(bmp, ImageFormat.Png);
+            var html = "<html><body><p>Hello<img src=\"" + src + "\" /></p></body></html>";
+
+            using (var ms = new MemoryStream())
+            {
+                var doc = new Document();
+                var writer = PdfWriter.GetInstance(doc, ms);
+                doc.Open();
+                using (var input = new MemoryStream(Encoding.UTF8.GetBytes(html)))
+                    HtmlHelper.ParseHtmlToPDF(doc, writer, input);
+                doc.Close();
+
+                var pages = Pages(ms.ToArray());
+                Assert.Equal("Hello", pages.Single().Item1.Trim());
+                Assert.Equal(1, pages.Single().Item2);
+            }
+        }
+    }
+}
