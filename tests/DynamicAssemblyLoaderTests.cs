@@ -54,6 +54,15 @@ namespace DralaNo.Tests
         }
 
         [Fact]
+        public void LoadAssemblyAndGetMethod_CompilesSourceWithOnlyWarnings()
+        {
+            var loader = new DynamicAssemblyLoader();
+            MethodInfo f = Load(loader, "DynWarn" + Guid.NewGuid().ToString("N"),
+                "namespace Calc { public static class Warn { public static int F() { int unused = 1; return 5; } } }", "Warn", "F", true);
+            Assert.Equal(5, loader.Execute(f));
+        }
+
+        [Fact]
         public void LoadAssemblyAndGetMethod_GivesXMathStatisticWhenNotFromDB()
         {
             var loader = new DynamicAssemblyLoader();

@@ -63,6 +63,15 @@ namespace DralaNo.Tests
         }
 
         [Fact]
+        public void DaySchedule_WeekdaysFromSaturdayMoveOnToMonday()
+        {
+            // Start on Saturday 7 April 2040; the stored time has passed, so the next is Monday.
+            var saturday = new DateTime(2040, 4, 7, 8, 0, 0, DateTimeKind.Utc);
+            Assert.Equal(saturday.AddDays(2), SQCSchedulerEvaluator.CalculateNextSchedule(
+                At(ChartConfigScheduleSetting.GetDaySchedule(0, null), saturday, next: new DateTime(2020, 1, 1))));
+        }
+
+        [Fact]
         public void WeekSchedule_SelectedDayInUserZoneAndFrequency()
         {
             // Start on a future Monday 09:00 UTC, 11:00 for the user; Wednesday is the first selected day.
@@ -128,6 +137,21 @@ namespace DralaNo.Tests
             var bad = At(ChartConfigScheduleSetting.GetYearSchedule(1, null, "1", "5", "x"), new DateTime(2099, 1, 1, 8, 0, 0, DateTimeKind.Utc));
             Assert.Null(SQCSchedulerEvaluator.CalculateNextSchedule(bad));
             Assert.Equal("Occurence is invalid or DayOfWeek is invalid or MonthOfYear is invalid", bad.ErrMsg);
+        }
+
+        [Fact]
+        public void MonthAndYearSchedule_FutureStartIsSearchedFrom()
+        {
+            // Day 5 of every month and the 1st Monday every 2 months, from Tuesday 10 April 2040.
+            var start = new DateTime(2040, 4, 10, 8, 0, 0, DateTimeKind.Utc);
+            Assert.Equal(new DateTime(2040, 5, 5, 8, 0, 0), SQCSchedulerEvaluator.CalculateNextSchedule(
+                At(ChartConfigScheduleSetting.GetMonthSchedule(0, 5, null, null, null), start)));
+            Assert.Equal(new DateTime(2040, 6, 4, 8, 0, 0), SQCSchedulerEvaluator.CalculateNextSchedule(
+                At(ChartConfigScheduleSetting.GetMonthSchedule(1, null, "1", "1", 2), start)));
+
+            // Day 45 of the year from 1 March 2041 falls in 2042.
+            Assert.Equal(new DateTime(2042, 2, 14, 8, 0, 0), SQCSchedulerEvaluator.CalculateNextSchedule(
+                At(ChartConfigScheduleSetting.GetYearSchedule(0, 45, null, null, null), new DateTime(2041, 3, 1, 8, 0, 0, DateTimeKind.Utc))));
         }
 
         [Fact]

@@ -91,8 +91,8 @@ namespace BraveNor.Utilities
             }
             CompilerResults cr = compiler.CompileAssemblyFromSource(cp, code);
 
-            // Errors also holds warnings, so a warning alone makes this throw.
-            if (cr.Errors.Count > 0)
+            // Errors also holds warnings; only real errors make this throw.
+            if (cr.Errors.HasErrors)
             {
                 // Display compilation errors.
                 StringBuilder sb = new StringBuilder("Compiler Errors :\r\n");

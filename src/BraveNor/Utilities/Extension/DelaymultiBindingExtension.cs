@@ -59,7 +59,7 @@ namespace BraveNor.Utilities.Extension
                 // Only children still at Default are adjusted; a child with its own mode keeps it.
                 if (childBinding.Mode == BindingMode.Default)
                 {
-                    if (MultiBinding.Mode == BindingMode.Default && metadata.BindsTwoWayByDefault)
+                    if (MultiBinding.Mode == BindingMode.TwoWay)
                     {
                         childBinding.Mode = BindingMode.TwoWay;
                     }

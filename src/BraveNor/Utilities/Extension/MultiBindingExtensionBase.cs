@@ -38,6 +38,12 @@ namespace BraveNor.Utilities.Extension
             set { multiBinding.Converter = value; }
         }
 
+        public BindingMode Mode
+        {
+            get { return multiBinding.Mode; }
+            set { multiBinding.Mode = value; }
+        }
+
         public object ConverterParameter
         {
             get { return multiBinding.ConverterParameter; }

@@ -212,6 +212,10 @@ namespace BraveNor.Utilities.SQC
                         {
                             nextScheduleDays = 3;
                         }
+                        else if (currentDay == DayOfWeek.Saturday)
+                        {
+                            nextScheduleDays = 2;
+                        }
 
                         return startDateTime.AddDays(nextScheduleDays);
                     }
@@ -518,15 +522,15 @@ namespace BraveNor.Utilities.SQC
                         var currentNextScheduleDate = GetNextScheduleDateForSelectedDateInMonth(currentDateTime, scheduleSetting, startDateTimeInUserTimezone);
                         // This month's date is used while its time has not passed. Otherwise the
                         // same day next month is taken.
-                        if (DateTime.UtcNow <= currentNextScheduleDate)
+                        if (currentDateTime <= currentNextScheduleDate)
                         {
                             return currentNextScheduleDate;
                         }
                         else
                         {
-                            // Steps from the current UTC time, so MonthOption 0 always repeats
+                            // Steps from currentDateTime, so MonthOption 0 always repeats
                             // every month whatever MonthFrequency holds.
-                            var nextNextScheduleDate = DateTime.UtcNow.AddMonths(1);
+                            var nextNextScheduleDate = currentDateTime.AddMonths(1);
                             return GetNextScheduleDateForSelectedDateInMonth(nextNextScheduleDate, scheduleSetting, startDateTimeInUserTimezone);
                         }
                     case 1: // The occurence item of selected day every N month(s)
@@ -549,7 +553,7 @@ namespace BraveNor.Utilities.SQC
                         if (monthsBetween % scheduleSetting.MonthFrequency.Value == 0)
                         {
                             var specificDayScheduleDate = GetNextScheduleDateForSpecificDayInMonth(currentDateTime, processingDayOfWeek, scheduleSetting, startDateTimeInMemberSiteTimeZone, occurence);
-                            if (specificDayScheduleDate != null && DateTime.UtcNow <= specificDayScheduleDate.Value)
+                            if (specificDayScheduleDate != null && currentDateTime <= specificDayScheduleDate.Value)
                             {
                                 return specificDayScheduleDate;
                             }
@@ -608,7 +612,7 @@ namespace BraveNor.Utilities.SQC
                         }
 
                         var nextScheduleDate = GetDateForDayOption(scheduleSetting.DayOfMonth.Value, currentDateTime.Year);
-                        if (DateTime.UtcNow <= nextScheduleDate)
+                        if (currentDateTime <= nextScheduleDate)
                         {
                             return nextScheduleDate;
                         }
@@ -629,7 +633,7 @@ namespace BraveNor.Utilities.SQC
                         var nextScheduleDateValue = GetDateForTheOption(currentDateTime.Year, monthOfYear, processingDayOfWeek, occurence);
                         // A strict less-than, unlike the day option, so a time that equals now
                         // moves on to the next year.
-                        if (DateTime.UtcNow < nextScheduleDateValue)
+                        if (currentDateTime < nextScheduleDateValue)
                         {
                             return nextScheduleDateValue;
                         }
