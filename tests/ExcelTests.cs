@@ -6,6 +6,7 @@ using System.Linq;
 using BraveNor.Utilities;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace DralaNo.Tests
@@ -33,6 +34,17 @@ namespace DralaNo.Tests
         }
 
         private static string Magic(string path) => BitConverter.ToString(File.ReadAllBytes(path), 0, 2);
+
+        // The first sheet read with NPOI: rows joined by "|", cells by ","; missing rows and cells are empty.
+        private static string Grid(string path)
+        {
+            using (var stream = File.OpenRead(path))
+            {
+                ISheet sheet = WorkbookFactory.Create(stream).GetSheetAt(0);
+                return string.Join("|", Enumerable.Range(0, sheet.LastRowNum + 1).Select(sheet.GetRow).Select(row => row == null ? ""
+                    : string.Join(",", Enumerable.Range(0, Math.Max(0, (int)row.LastCellNum)).Select(c => row.GetCell(c)?.ToString()))));
+            }
+        }
 
         [Fact]
         public void ExportToExcel_DataTable_XlsxStreamAndXlsFile_ReadBackByHeaders()
@@ -79,6 +91,32 @@ namespace DralaNo.Tests
             // Each header pair on its own row, then the pairs again two to a row, the table, the footer.
             Assert.Equal(new[] { "Shop", "North", "Date", "2024-05-01", "Shop", "North", "Date", "2024-05-01",
                 "Product", "Count", "apple", "3", "pear", "12", "Total", "15" }, BVExcelLoader.LoadExcelFile(path));
+        }
+
+        [Fact]
+        public void ExportCollectionToExcel_HandsOnItsFlagsAndFormat()
+        {
+            string path = Path.Combine(dir, "items.xls");
+            var items = new List<Item> { new Item { Name = "apple", Qty = 3 } };
+            var columns = new Dictionary<string, string> { { "Name", "Product" }, { "Qty", "Count" } };
+            BVExcelWriter.ExportCollectionToExcel(items, columns, File.Create(path), "Items", new Dictionary<string, string> { { "Shop", "North" } },
+                new Dictionary<string, string> { { "Total", "3" } }, isHeaderSquareDrop: null, format: ExcelWorkbookFormat.Excel97_2003);
+
+            Assert.Equal("D0-CF", Magic(path));
+            Assert.Equal("|Shop,North||Product,Count|apple,3||Total,,3", Grid(path));
+        }
+
+        [Fact]
+        public void ExportToExcel_HorizontalHeadersAndFooters_KeyOverValue_PairsSideBySide()
+        {
+            string path = Path.Combine(dir, "lot.xlsx");
+            var table = new DataTable();
+            table.Columns.Add("Name");
+            table.Rows.Add("apple");
+            BVExcelWriter.ExportToExcel(table, File.Create(path), "Lot", new Dictionary<string, string> { { "Lot", "9" }, { "Day", "Mon" } },
+                new Dictionary<string, string> { { "Total", "1" }, { "Paid", "yes" } }, false, false, null, null);
+
+            Assert.Equal("|Lot,Day|9,Mon||Name|apple||Total,Paid|1,yes", Grid(path));
         }
 
         [Fact]
@@ -134,6 +172,59 @@ namespace DralaNo.Tests
                 book.Write(stream);
 
             Assert.Equal("a,,5," + NL + ",b,," + NL + ",,," + NL, BVExcelLoader.ConvertExcelFileIntoCSVIncludingEmptyCells(path));
+        }
+
+        [Fact]
+        public void ConvertExcelFileIntoCSVIncludingEmptyCells_UnwrittenRow_LinesAfterItKept()
+        {
+            string path = Path.Combine(dir, "gap.xlsx");
+            var book = new XSSFWorkbook();
+            ISheet sheet = book.CreateSheet("Gap");
+            sheet.SetColumnWidth(0, 4000);
+            sheet.SetColumnWidth(1, 4000);
+            IRow first = sheet.CreateRow(0), third = sheet.CreateRow(2);
+            first.CreateCell(0).SetCellValue("a");
+            first.CreateCell(1).SetCellValue("b");
+            third.CreateCell(0).SetCellValue("c");
+            third.CreateCell(1).SetCellValue("d");
+            using (var stream = File.Create(path))
+                book.Write(stream);
+
+            Assert.Equal("a,b," + NL + ",," + NL + "c,d," + NL, BVExcelLoader.ConvertExcelFileIntoCSVIncludingEmptyCells(path));
+        }
+
+        [Fact]
+        public void LoadExcelFileWithTables_MissingCell_ValuesKeepTheirColumnsHeaders()
+        {
+            string path = Path.Combine(dir, "staff.xlsx");
+            var book = new XSSFWorkbook();
+            IRow header = book.CreateSheet("Staff").CreateRow(0), row = book.GetSheetAt(0).CreateRow(1);
+            header.CreateCell(0).SetCellValue("Name");
+            header.CreateCell(1).SetCellValue("Age");
+            header.CreateCell(2).SetCellValue("Role");
+            row.CreateCell(1).SetCellValue(41);
+            row.CreateCell(2).SetCellValue("cook");
+            using (var stream = File.Create(path))
+                book.Write(stream);
+
+            Assert.Equal(new Dictionary<string, string> { { "Age", "41" }, { "Role", "cook" } }, BVExcelLoader.LoadExcelFileWithTables(path).Single());
+        }
+
+        [Fact]
+        public void ProtectExcelFile_ProtectsEverySheet_KeepsFormatAndCells()
+        {
+            var sheets = new List<Sheet> { new Sheet { name = "First", value = "a,b" }, new Sheet { name = "Second", value = "c,d" } };
+            foreach (var format in new[] { ExcelWorkbookFormat.Excel2007, ExcelWorkbookFormat.Excel97_2003 })
+            {
+                string path = Path.Combine(dir, "open" + format);
+                BVExcelWriter.ExportToExcel(sheets, path, format);
+                byte[] data = File.ReadAllBytes(path), locked = BVExcelWriter.ProtectExcelFile(data);
+
+                Assert.Equal(BitConverter.ToString(data, 0, 2), BitConverter.ToString(locked, 0, 2));
+                IWorkbook book = WorkbookFactory.Create(new MemoryStream(locked));
+                Assert.True(book.GetSheetAt(0).Protect && book.GetSheetAt(1).Protect);
+                Assert.Equal("d", book.GetSheet("Second").GetRow(0).GetCell(1).StringCellValue);
+            }
         }
 
         [Fact]

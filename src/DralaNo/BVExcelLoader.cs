@@ -75,7 +75,7 @@ namespace DralaNo
                 // use, so sheets with few defined columns can cut rows short.
                 int countColumns = excelSheet.Columns.Count();
 
-                int rowsCount = excelSheet.Rows.Count();
+                int rowsCount = excelSheet.Rows.Select(row => row.Index + 1).LastOrDefault();
                 for (int rowIndex = 0; rowIndex < rowsCount; rowIndex++)
                 {
                     StringBuilder currentLineStringBuilder = new StringBuilder();
@@ -265,7 +265,6 @@ namespace DralaNo
                 foreach (WorksheetRow dataRow in excelSheet.Rows)
                 {
                     Dictionary<string, string> currentTable = new Dictionary<string, string>();
-                    int columnIndex = 0;
                     foreach (WorksheetCell dataCell in dataRow.Cells)
                     {
 
@@ -285,14 +284,12 @@ namespace DralaNo
                             string cellValue = dataCell.Value?.ToString();
                             if (!string.IsNullOrEmpty(cellValue))
                             {
-                                // Uses columnIndex against headerList; a data row wider than the
-                                // header list throws, and duplicate header texts throw from
+                                // Uses the cell's column index against headerList; a data row wider
+                                // than the header list throws, and duplicate header texts throw from
                                 // Dictionary.Add.
-                                currentTable.Add(headerList[columnIndex], cellValue);
+                                currentTable.Add(headerList[dataCell.ColumnIndex], cellValue);
                             }
                         }
-
-                        columnIndex++;
 
                     }
 

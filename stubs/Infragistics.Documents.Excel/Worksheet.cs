@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
+using NPOI.XSSF.UserModel;
 
 namespace Infragistics.Documents.Excel
 {
@@ -30,6 +31,15 @@ namespace Infragistics.Documents.Excel
                     if (sheet.GetColumnWidth(i) != sheet.DefaultColumnWidth * 256 || (sheet.GetColumnStyle(i)?.Index ?? 0) != 0)
                         yield return new WorksheetColumn();
             }
+        }
+
+        /// <summary>Protects the sheet with no password: its locked cells can't be edited.</summary>
+        public void Protect()
+        {
+            if (sheet is XSSFSheet xlsxSheet)
+                xlsxSheet.EnableLocking();
+            else
+                sheet.ProtectSheet(string.Empty);
         }
 
         internal ISheet Sheet => sheet;

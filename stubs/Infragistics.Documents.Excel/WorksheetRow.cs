@@ -17,6 +17,8 @@ namespace Infragistics.Documents.Excel
 
         public WorksheetCellCollection Cells { get; }
 
+        public int Index => row.RowNum;
+
         /// <summary>The cell's text as its number format shows it; empty for a missing cell.</summary>
         public string GetCellText(int column)
         {

@@ -95,7 +95,7 @@ namespace BraveNor.Utilities
             else
                 dtMyDataTable = ConvertToDataTable(items, propertyNamesHeader);
 
-            ExportToExcel(dtMyDataTable, exportStream, workSheetName,headers, footers, true, true, false, false);
+            ExportToExcel(dtMyDataTable, exportStream, workSheetName,headers, footers, isHeaderVertical, isFooterVertical, isHeaderSquareDrop, isFooterSquareDrop, format);
             return true;
         }
 
@@ -169,6 +169,7 @@ namespace BraveNor.Utilities
                     {
                         rowIndex++;
                 }
+                    dataRow = dataWoksheet.Rows[rowIndex];
                     SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], element.Value, "General", null);
                     cellIndex1++;
                     rowIndex++;
@@ -219,6 +220,8 @@ namespace BraveNor.Utilities
 
 
             rowIndex++;
+            int footerRowIndex = rowIndex;
+            cellIndex1 = 0;
 
             if (isFooterVertical != null)
             {
@@ -230,7 +233,7 @@ namespace BraveNor.Utilities
                     }
                     else
                     {
-                        rowIndex = 1;
+                        rowIndex = footerRowIndex;
                     }
                     dataRow = dataWoksheet.Rows[rowIndex];
                     SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], element.Key, "General", null);
@@ -243,6 +246,7 @@ namespace BraveNor.Utilities
                     {
                         rowIndex++;
                     }
+                    dataRow = dataWoksheet.Rows[rowIndex];
                     SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], element.Value, "General", null);
                     cellIndex1++;
                
@@ -648,7 +652,17 @@ namespace BraveNor.Utilities
         #region Excel Protection
         public static byte[] ProtectExcelFile(byte[] excelFileData)
         {
-            return excelFileData;
+            Workbook dataWorkbook = Workbook.Load(new MemoryStream(excelFileData));
+            foreach (Worksheet dataWoksheet in dataWorkbook.Worksheets)
+            {
+                dataWoksheet.Protect();
+            }
+
+            using (MemoryStream protectedStream = new MemoryStream())
+            {
+                dataWorkbook.Save(protectedStream);
+                return protectedStream.ToArray();
+            }
         }
         #endregion
     }
