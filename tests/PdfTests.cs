@@ -58,9 +58,9 @@ namespace DralaNo.Tests
             finally { foreach (var f in TempFiles().Except(before)) File.Delete(f); }
         }
 
-        private static byte[] Png(Color color)
+        private static byte[] Png(Color color, int size = 4)
         {
-            using (var bmp = new Bitmap(4, 4))
+            using (var bmp = new Bitmap(size, size))
             using (var ms = new MemoryStream())
             {
                 using (var g = Graphics.FromImage(bmp)) g.Clear(color);
@@ -123,26 +123,48 @@ namespace DralaNo.Tests
             Assert.Equal(new[] { 0, 1 }, pages.Select(p => p.Item2));
         }
 
+        private static byte[] HtmlToPdf(string html)
+        {
+            using (var ms = new MemoryStream())
+            {
+                var doc = new Document();
+                var writer = PdfWriter.GetInstance(doc, ms);
+                doc.Open();
+                using (var input = new MemoryStream(Encoding.UTF8.GetBytes(html)))
+                    HtmlHelper.ParseHtmlToPDF(doc, writer, input);
+                doc.Close();
+                return ms.ToArray();
+            }
+        }
+
         [Fact]
-        public void HazardPictograms_FilledFromTheHazardFolder_ImagesWrittenOnce()
+        public void HazardPictograms_FilledFromTheHazardFolder_ImagesWrittenOnce_InOneLineBelowTheText()
         {
             string folder = Path.Combine(Path.GetTempPath(), "HazardImages");
             bool made = !Directory.Exists(folder);
             Directory.CreateDirectory(folder);
             try
             {
-                var generator = new BVPdfLabelGenerator(3, 4, "<p>UN#UNNumber #HazardWarning</p><p><img src=\"#HZ1\" /><img src=\"#HZ2\" /><img src=\"#HZ3\" /><img src=\"#HZ4\" /><img src=\"#HZ5\" /><img src=\"#HZ6\" /></p>", 1);
-                generator.GenerateHazardImagesForLabel("GHS02", Png(Color.Red));
-                generator.GenerateHazardImagesForLabel("BlankHazard", Png(Color.White));
+                var generator = new BVPdfLabelGenerator(2, 3, "<p>UN#UNNumber #HazardWarning</p><p><img src=\"#HZ1\" /><img src=\"#HZ2\" /><img src=\"#HZ3\" /><img src=\"#HZ4\" /><img src=\"#HZ5\" /><img src=\"#HZ6\" /></p>", 2);
+                generator.GenerateHazardImagesForLabel("GHS02", Png(Color.Red, 20));
+                generator.GenerateHazardImagesForLabel("BlankHazard", Png(Color.White, 20));
                 string ghs02 = Path.Combine(folder, "GHS02.gif");
                 var written = File.ReadAllBytes(ghs02);
                 generator.GenerateHazardImagesForLabel("GHS02", Png(Color.Blue));
                 Assert.Equal(written, File.ReadAllBytes(ghs02));
 
                 var hazards = new List<SampleProductHazard> { new SampleProductHazard { BelongsTo = "Sample", RecordID = "R1", UNNumber = "1993", Severity = "Danger", HZ1 = 2, HZ4 = 2 } };
-                var pages = Pages(generator.GetPdfLabelByHTMLTemplate(TwoRecords(), "Sample", new List<string> { "R1" }, hazards));
-                Assert.Equal("UN1993 Danger", pages.Single().Item1.Trim());
-                Assert.Equal(6, pages.Single().Item2);
+                var pdf = generator.GetPdfLabelByHTMLTemplate(TwoRecords(), "Sample", new List<string> { "R1", "R2" }, hazards);
+                var pages = Pages(pdf);
+                Assert.Equal(new[] { "UN1993 Danger", "UN1993 Danger", "UN", "UN" }, pages.Select(p => p.Item1.Trim()));
+                Assert.All(pages, p => Assert.Equal(6, p.Item2));
+                // The six 20 pt pictograms stand in one line, as tall as they are, under the text line.
+                using (var doc = PdfPigDocument.Open(pdf))
+                {
+                    var images = doc.GetPage(1).GetImages().Select(i => i.Bounds).ToList();
+                    Assert.Single(images.Select(b => b.Bottom).Distinct());
+                    Assert.True(images[0].Top <= doc.GetPage(1).GetWords().Min(w => w.BoundingBox.Bottom) + 0.01);
+                }
             }
             finally
             {
@@ -156,20 +178,25 @@ namespace DralaNo.Tests
             string src;
             using (var bmp = new Bitmap(System.Drawing.Image.FromStream(new MemoryStream(Png(Color.Green)))))
                 src = HtmlHelper.ConvertBitmapToString(bmp, ImageFormat.Png);
-            var html = "<html><body><p>Hello<img src=\"" + src + "\" /></p></body></html>";
+            var pages = Pages(HtmlToPdf("<html><body><p>Hello<img src=\"" + src + "\" /></p></body></html>"));
+            Assert.Equal("Hello", pages.Single().Item1.Trim());
+            Assert.Equal(1, pages.Single().Item2);
+        }
 
-            using (var ms = new MemoryStream())
+        [Fact]
+        public void ParseHtmlToPDF_StyleElementRulesApply_ImgStyleWidthAndHeightSizeIt()
+        {
+            string src = HtmlHelper.ConvertBitmapToString(new Bitmap(4, 4), ImageFormat.Png);
+            var pdf = HtmlToPdf("<html><head><title>Title</title><style>p.big { font-size: 20px; } img.wide { width: 40px; }</style></head><body>"
+                + "<p class=\"big\">Big</p><p>Small<img class=\"wide\" src=\"" + src + "\" /><img style=\"height: 30px\" src=\"" + src + "\" /> after</p></body></html>");
+
+            using (var doc = PdfPigDocument.Open(pdf))
             {
-                var doc = new Document();
-                var writer = PdfWriter.GetInstance(doc, ms);
-                doc.Open();
-                using (var input = new MemoryStream(Encoding.UTF8.GetBytes(html)))
-                    HtmlHelper.ParseHtmlToPDF(doc, writer, input);
-                doc.Close();
-
-                var pages = Pages(ms.ToArray());
-                Assert.Equal("Hello", pages.Single().Item1.Trim());
-                Assert.Equal(1, pages.Single().Item2);
+                var page = doc.GetPage(1);
+                Assert.Equal(new[] { "Big", "Small", "after" }, page.GetWords().Select(w => w.Text));
+                Assert.Equal(new[] { 20.0, 12.0, 12.0 }, page.GetWords().Select(w => Math.Round(w.Letters[0].PointSize)));
+                Assert.Equal(new[] { 40.0, 30.0 }, page.GetImages().Select(i => Math.Round(i.Bounds.Width)));
+                Assert.Equal(new[] { 40.0, 30.0 }, page.GetImages().Select(i => Math.Round(i.Bounds.Height)));
             }
         }
     }

@@ -43,7 +43,7 @@ namespace iTextSharp.tool.xml.css
 
         /// <summary>
         /// The style of a tag with these classes: its tag rules, then its class rules, as a style
-        /// attribute that HtmlWorker reads. Only plain tag and .class selectors are matched.
+        /// attribute that HtmlWorker reads. Only plain tag, .class and tag.class selectors are matched.
         /// </summary>
         internal string StyleFor(string tag, string classes)
         {
@@ -51,6 +51,7 @@ namespace iTextSharp.tool.xml.css
             foreach (string c in (classes ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 selectors.Add("." + c.ToLowerInvariant());
+                selectors.Add(tag.ToLowerInvariant() + "." + c.ToLowerInvariant());
             }
             var style = new StringBuilder();
             foreach (CssFile file in files.Files)

@@ -47,7 +47,10 @@ namespace iTextSharp.tool.xml.html
             FontProvider = fontProvider;
         }
 
-        /// <summary>HtmlWorker applies the styles it knows while it parses, so the element comes back as it is.</summary>
+        /// <summary>
+        /// HtmlWorker applies the styles it knows while it parses (an img's style width and height
+        /// reach it as the img's attributes), so the element comes back as it is.
+        /// </summary>
         public IElement Apply(IElement element, Tag tag, HtmlPipelineContext context)
         {
             return element;
