@@ -3,7 +3,6 @@ extern alias lgpl;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 using iTextSharp.text;
 using iTextSharp.tool.xml.css;
 using iTextSharp.tool.xml.pipeline.html;
@@ -46,9 +45,8 @@ namespace iTextSharp.tool.xml
 
         /// <summary>
         /// The text of style and title is not printed; that of style goes to the CSS resolver. The
-        /// CSS rules for the tag and its classes go before its own style attribute. An img's style
-        /// width and height become its attributes, and it goes through the factory's "img"
-        /// processor; one that yields no image is left out.
+        /// CSS rules for the tag and its classes go before its own style attribute. An img goes
+        /// through the factory's "img" processor; one that yields no image is left out.
         /// </summary>
         public override void StartElement(string tag, INullValueDictionary<string, string> h)
         {
@@ -63,10 +61,6 @@ namespace iTextSharp.tool.xml
                 h["style"] = rules + h["style"];
             }
             html.Image processor = Is(tag, "img") ? context.TagFactory.GetProcessor("img") : null;
-            foreach (Match m in Regex.Matches(processor == null ? string.Empty : h["style"] ?? string.Empty, @"(?:^|;)\s*(width|height)\s*:\s*([^;]+)", RegexOptions.IgnoreCase))
-            {
-                h[m.Groups[1].Value.ToLowerInvariant()] = m.Groups[2].Value.Trim();
-            }
             if (processor != null)
             {
                 processor.Appliers = context.Appliers;

@@ -48,11 +48,24 @@ namespace iTextSharp.tool.xml.html
         }
 
         /// <summary>
-        /// HtmlWorker applies the styles it knows while it parses (an img's style width and height
-        /// reach it as the img's attributes), so the element comes back as it is.
+        /// HtmlWorker applies the styles it knows while it parses. An image is sized by the width and
+        /// height of the tag's style as by its attributes: one of them alone keeps the proportions.
         /// </summary>
         public IElement Apply(IElement element, Tag tag, HtmlPipelineContext context)
         {
+            var image = element as text.Image;
+            string style;
+            if (image != null && tag.Attributes.TryGetValue("style", out style) && style != null)
+            {
+                var css = lgpl::iTextSharp.text.html.Markup.ParseAttributes(style);
+                float width = css["width"] == null ? 0 : lgpl::iTextSharp.text.html.Markup.ParseLength(css["width"]);
+                float height = css["height"] == null ? 0 : lgpl::iTextSharp.text.html.Markup.ParseLength(css["height"]);
+                if (width > 0 || height > 0)
+                {
+                    image.Inner.ScaleAbsolute(width > 0 ? width : image.Inner.Width * height / image.Inner.Height,
+                        height > 0 ? height : image.Inner.Height * width / image.Inner.Width);
+                }
+            }
             return element;
         }
     }
