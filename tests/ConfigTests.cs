@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
+using System.Text;
 using BraveNor.Utilities;
 using Xunit;
 
@@ -97,6 +99,18 @@ namespace DralaNo.Tests
             Assert.Equal(text, BVCryptorEngine.Decrypt(hashed, true));
             Assert.Equal(text, BVCryptorEngine.Decrypt(plain, false));
             Assert.Equal("", BVCryptorEngine.Decrypt(BVCryptorEngine.Encrypt("", true), true));
+        }
+
+        [Fact]
+        public void CryptorUsesTheConfiguredKey()
+        {
+            // tests/App.config sets CryptoSecurityKey; text encrypted with it must decrypt here.
+            var key = Encoding.UTF8.GetBytes("DralaNoTestKey16");
+            var tdes = new TripleDESCryptoServiceProvider { Key = key, Mode = CipherMode.ECB, Padding = PaddingMode.PKCS7 };
+            var text = Encoding.UTF8.GetBytes("configured key");
+            var cipher = Convert.ToBase64String(tdes.CreateEncryptor().TransformFinalBlock(text, 0, text.Length));
+            Assert.Equal(cipher, BVCryptorEngine.Encrypt("configured key", false));
+            Assert.Equal("configured key", BVCryptorEngine.Decrypt(cipher, false));
         }
     }
 }

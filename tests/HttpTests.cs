@@ -52,6 +52,31 @@ namespace DralaNo.Tests
         }
 
         [Fact]
+        public void HTTPPostClosesTheFileAfterSuccessAndFailure()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "bvhttp-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(file, "<a/>\n");
+            try
+            {
+                using (var http = new HttpServer(200))
+                {
+                    Assert.Equal("OK", BVCommon.HTTPPost(file, http.Url, "user", "pa:ss"));
+                    Assert.False(BVCommon.IsFileLocked(file));
+                }
+
+                using (var http = new HttpServer(500))
+                {
+                    Assert.Throws<WebException>(() => BVCommon.HTTPPost(file, http.Url, "user", "pa:ss"));
+                    Assert.False(BVCommon.IsFileLocked(file));
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void HTTPPostTextSendsHeadersAndReturnsTheAnswer()
         {
             using (var http = new HttpServer(200))

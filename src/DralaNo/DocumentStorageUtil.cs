@@ -21,19 +21,18 @@ namespace DralaNo
                 string writtenFilePath = string.Empty;
 
                 writtenFilePath = System.IO.Path.Combine(netWorkPath, fileName);
-                // The folder check and creation run before the connection below is opened, so they
-                // use the current credentials.
-                if (!Directory.Exists(netWorkPath))
+                // The folder check, creation and write happen inside the connection scope, which is
+                // disposed after the bytes are written. The connection is probed on the path's root,
+                // which exists before the folder does.
+                using (ConnectNetwork.NegotiateServerConnection(System.IO.Path.GetPathRoot(netWorkPath), false, false))
                 {
-                    Directory.CreateDirectory(netWorkPath);
+                    if (!Directory.Exists(netWorkPath))
+                    {
+                        Directory.CreateDirectory(netWorkPath);
 
 
-                }
+                    }
 
-                // The write happens inside the connection scope, which is disposed after the bytes
-                // are written.
-                using (ConnectNetwork.NegotiateServerConnection(netWorkPath, false, false))
-                {
                     System.IO.File.WriteAllBytes(writtenFilePath, content);
                     fullPath = writtenFilePath;
                 }

@@ -969,13 +969,15 @@ namespace BraveNor.Utilities
             using (ConnectNetwork.NegotiateServerConnection(file.Replace(Path.GetFileName(file), ""), false, false))
             {
                 string fileContents = string.Empty;
-                StreamReader streamReader = File.OpenText(file);
                 String insideText = String.Empty;
                 // Lines are joined with their line breaks dropped. For example, "<a>", "<b/>",
                 // "</a>" on three lines is posted as "<a><b/></a>".
-                while ((insideText = streamReader.ReadLine()) != null)
+                using (StreamReader streamReader = File.OpenText(file))
                 {
-                    fileContents = fileContents + insideText;
+                    while ((insideText = streamReader.ReadLine()) != null)
+                    {
+                        fileContents = fileContents + insideText;
+                    }
                 }
                 try
                 {

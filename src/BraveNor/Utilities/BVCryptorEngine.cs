@@ -6,8 +6,8 @@ namespace BraveNor.Utilities
 {
     public class BVCryptorEngine
     {
-        // cipher key - fixed length and case sensitive
-        private const string cryptoSecurityKey = "CHANGE_ME_16CHRS";
+        // cipher key - fixed length and case sensitive; the CryptoSecurityKey app setting replaces the default
+        private static readonly string cryptoSecurityKey = BVConfigReader.getAppConfigSetting("CryptoSecurityKey", "CHANGE_ME_16CHRS");
 
         /// <summary>
         /// Encrypt clear text (use Triple DES algorithm)

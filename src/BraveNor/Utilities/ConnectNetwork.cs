@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -17,7 +18,7 @@ namespace BraveNor.Utilities
         /// restarts.
         /// </summary>
         private static NetworkCredential networkCredentials = null;
-        private static IDictionary<string, NetworkCredential> networkCredentialDictionary = new Dictionary<string, NetworkCredential>();
+        private static IDictionary<string, NetworkCredential> networkCredentialDictionary = new ConcurrentDictionary<string, NetworkCredential>();
         /// <summary>
         /// Returns an open NetworkConnection, or null when the current identity already has access,
         /// the path is empty, the host is neither DNS nor IPv4, or every attempt fails. The caller
@@ -96,10 +97,8 @@ namespace BraveNor.Utilities
                         // credentialed probe.
                         if (tryLocalCredentialFirst)
                         {
-                            using (netcon = new NetworkConnection(serverName, networkCredentials))
-                            {
-                                System.IO.Directory.GetAccessControl(networkPath);
-                            }
+                            netcon = new NetworkConnection(serverName, networkCredentials);
+                            System.IO.Directory.GetAccessControl(networkPath);
                         }
                         else
                         {
@@ -113,7 +112,10 @@ namespace BraveNor.Utilities
             catch
             {
                 // Every failure collapses to null, so callers cannot tell a failure from access
-                // that needed no connection.
+                // that needed no connection. A connection opened after a failed local probe is
+                // released when its own probe fails.
+                if (tryLocalCredentialFirst && netcon != null)
+                    netcon.Dispose();
                 netcon = null;
             }
             finally
@@ -160,11 +162,10 @@ namespace BraveNor.Utilities
                         //Init Network Credentials only once
                         if (!String.IsNullOrEmpty(username) && !String.IsNullOrEmpty(password))
                         {
-                            // For example, user1 and Pass give the key "user1###pass". Because the
-                            // key is lower-cased, pairs that differ only in case share the entry
-                            // that was stored first.
-                            string keyUserNamePassword = $"{username}" + "###" + $"{password}";
-                            keyUserNamePassword = keyUserNamePassword.ToLowerInvariant();
+                            // For example, User1 and Pass give the key "user1###Pass". Only the
+                            // user name is lower-cased, so passwords that differ only in case get
+                            // entries of their own.
+                            string keyUserNamePassword = $"{username}".ToLowerInvariant() + "###" + $"{password}";
 
                             if (!networkCredentialDictionary.TryGetValue(keyUserNamePassword, out networkCred))
                             {
@@ -215,10 +216,8 @@ namespace BraveNor.Utilities
                         // chosen above.
                         if (tryLocalCredentialFirst)
                         {
-                            using (netcon = new NetworkConnection(serverName, networkCred))
-                            {
-                                System.IO.Directory.GetAccessControl(networkPath);
-                            }
+                            netcon = new NetworkConnection(serverName, networkCred);
+                            System.IO.Directory.GetAccessControl(networkPath);
                         }
                         else
                         {
@@ -231,6 +230,8 @@ namespace BraveNor.Utilities
             }
             catch
             {
+                if (tryLocalCredentialFirst && netcon != null)
+                    netcon.Dispose();
                 netcon = null;
             }
             finally
@@ -271,12 +272,13 @@ namespace BraveNor.Utilities
             if (string.IsNullOrEmpty(hostNameOrIPAddress))
                 throw new Exception("Host name cannot be empty");
 
-            var ping = new Ping();
+            using (var ping = new Ping())
+            {
+                // Blocks the calling thread until a reply arrives or the default timeout expires.
+                var reply = ping.Send(hostNameOrIPAddress);
 
-            // Blocks the calling thread until a reply arrives or the default timeout expires.
-            var reply = ping.Send(hostNameOrIPAddress);
-
-            return reply.Status;
+                return reply.Status;
+            }
         }
     }
 }
