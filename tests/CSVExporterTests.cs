@@ -45,11 +45,44 @@ namespace DralaNo.Tests
                 CSVExporter.ExportListToCSV(rows, fields, ",", false));
             Assert.Equal("sep=;\nId;Name;City;Zip;N" + NL + "1;\"Ann\";\"Oslo\";\"150\";" + NL + "2;;;;" + NL,
                 CSVExporter.ExportListToCSV(rows, fields, ";", false));
-            // The prefix goes inside the quotes; for names that are not direct properties it also
-            // lands before the separator.
-            Assert.Equal("Id,Name,City,Zip,N" + NL + "1,\"'Ann\"',\"'Oslo\"',\"'150\"'," + NL + "2,',','," + NL,
+            // The prefix goes inside the quotes, for dotted names too.
+            Assert.Equal("Id,Name,City,Zip,N" + NL + "1,\"'Ann\",\"'Oslo\",\"'150\"," + NL + "2,,,," + NL,
                 CSVExporter.ExportListToCSV(rows, fields, ",", true));
             Assert.Equal("", CSVExporter.ExportListToCSV(new List<object>(), fields, ",", true));
+        }
+
+        [Fact]
+        public void ExportListToCSV_Typed_QuoteInStringDoubled()
+        {
+            var staff = new List<Employee> { new Employee { Id = 3, Name = "5\" pipe" } };
+            Assert.Equal("Id,Name" + NL + "3,\"5\"\" pipe\"" + NL,
+                CSVExporter.ExportListToCSV(staff, new Dictionary<string, string> { { "Id", "Id" }, { "Name", "Name" } }));
+        }
+
+        [Fact]
+        public void ExportListToCSV_Untyped_QuoteInStringDoubled()
+        {
+            var rows = new List<object> { new Employee { Id = 3, Name = "5\" pipe", Home = new Address { City = "\"Old\" Oslo" } } };
+            Assert.Equal("Name,City" + NL + "\"5\"\" pipe\",\"\"\"Old\"\" Oslo\"" + NL,
+                CSVExporter.ExportListToCSV(rows, new Dictionary<string, string> { { "Name", "Name" }, { "Home.City", "City" } }, ",", false));
+        }
+
+        [Fact]
+        public void ExportListToCSV_NumberWithSeparatorInItsText_Quoted()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var fields = new Dictionary<string, string> { { "Id", "Id" }, { "Price", "Price" } };
+                var items = new[] { new { Id = 1, Price = 2.5m } };
+                Assert.Equal("Id,Price" + NL + "1,\"2,5\"" + NL, CSVExporter.ExportListToCSV(items, fields));
+                Assert.Equal("Id,Price" + NL + "1,\"2,5\"" + NL, CSVExporter.ExportListToCSV(items.Cast<object>(), fields, ",", false));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

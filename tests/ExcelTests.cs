@@ -78,6 +78,22 @@ namespace DralaNo.Tests
         }
 
         [Fact]
+        public void ConvertExcelFileIntoCSV_SeparatorQuoteAndLineBreak_Quoted()
+        {
+            string path = Path.Combine(dir, "notes.xlsx");
+            var book = new XSSFWorkbook();
+            ISheet sheet = book.CreateSheet("Notes");
+            sheet.CreateRow(0).CreateCell(0).SetCellValue("Name");
+            sheet.GetRow(0).CreateCell(1).SetCellValue("Note");
+            sheet.CreateRow(1).CreateCell(0).SetCellValue("apple");
+            sheet.GetRow(1).CreateCell(1).SetCellValue("red, \"sweet\"\nfresh");
+            using (var stream = File.Create(path))
+                book.Write(stream);
+
+            Assert.Equal("Name,Note," + NL + "apple,\"red, \"\"sweet\"\"\nfresh\"," + NL, BVExcelLoader.ConvertExcelFileIntoCSV(path));
+        }
+
+        [Fact]
         public void ExportCollectionToExcel_HeadersTableAndFooters_InReadingOrder()
         {
             string path = Path.Combine(dir, "items.xlsx");
@@ -88,9 +104,22 @@ namespace DralaNo.Tests
 
             Assert.True(BVExcelWriter.ExportCollectionToExcel(items, columns, File.Create(path), "Items", headers, footers));
 
-            // Each header pair on its own row, then the pairs again two to a row, the table, the footer.
-            Assert.Equal(new[] { "Shop", "North", "Date", "2024-05-01", "Shop", "North", "Date", "2024-05-01",
+            // Each header pair once on its own row, the table, the footer.
+            Assert.Equal(new[] { "Shop", "North", "Date", "2024-05-01",
                 "Product", "Count", "apple", "3", "pear", "12", "Total", "15" }, BVExcelLoader.LoadExcelFile(path));
+        }
+
+        [Fact]
+        public void ExportToExcel_SquareDropFalse_HeaderPairsOnce()
+        {
+            string path = Path.Combine(dir, "lot.xlsx");
+            var table = new DataTable();
+            table.Columns.Add("Name");
+            table.Rows.Add("apple");
+            BVExcelWriter.ExportToExcel(table, File.Create(path), "Lot", new Dictionary<string, string> { { "Lot", "9" }, { "Day", "Mon" } },
+                new Dictionary<string, string> { { "Total", "1" } }, true, true, false, false);
+
+            Assert.Equal("|Lot,9|Day,Mon||Name|apple||Total,,1", Grid(path));
         }
 
         [Fact]
@@ -145,14 +174,14 @@ namespace DralaNo.Tests
         }
 
         [Fact]
-        public void ConvertExcelFileIntoWithScanOption_WritesCsvBeside_OneSeparatorMore()
+        public void ConvertExcelFileIntoWithScanOption_WritesCsvBeside()
         {
             string path = Path.Combine(dir, "fruit.xlsx");
             BVExcelWriter.ExportToExcel(Fruit(), File.Create(path), "Fruit");
 
             string csv = BVExcelLoader.ConvertExcelFileIntoWithScanOption(path, ",", true);
 
-            Assert.Equal("Name,Qty,," + NL + "apple,3,," + NL + "pear,12.5,," + NL + "kiwi,,," + NL, csv);
+            Assert.Equal("Name,Qty," + NL + "apple,3," + NL + "pear,12.5," + NL + "kiwi,," + NL, csv);
             Assert.Equal(csv, File.ReadAllText(Path.Combine(dir, "fruit.csv")));
         }
 
@@ -211,6 +240,69 @@ namespace DralaNo.Tests
         }
 
         [Fact]
+        public void LoadExcelFileWithTables_EachSheetItsOwnHeaderRow()
+        {
+            string path = Path.Combine(dir, "two.xlsx");
+            var book = new XSSFWorkbook();
+            foreach (var pair in new[] { new[] { "Name", "apple" }, new[] { "City", "Oslo" } })
+            {
+                ISheet sheet = book.CreateSheet(pair[0]);
+                sheet.CreateRow(0).CreateCell(0).SetCellValue(pair[0]);
+                sheet.CreateRow(1).CreateCell(0).SetCellValue(pair[1]);
+            }
+            using (var stream = File.Create(path))
+                book.Write(stream);
+
+            Assert.Equal(new[] { new Dictionary<string, string> { { "Name", "apple" } }, new Dictionary<string, string> { { "City", "Oslo" } } },
+                BVExcelLoader.LoadExcelFileWithTables(path));
+        }
+
+        [Fact]
+        public void LoadExcelFileWithTables_HeaderGapWiderRowAndRepeatedHeader_Loads()
+        {
+            string path = Path.Combine(dir, "wide.xlsx");
+            var book = new XSSFWorkbook();
+            IRow header = book.CreateSheet("Wide").CreateRow(0), row = book.GetSheetAt(0).CreateRow(1);
+            header.CreateCell(0).SetCellValue("Name");
+            header.CreateCell(2).SetCellValue("Qty");
+            header.CreateCell(3).SetCellValue("Name");
+            foreach (var text in new[] { "apple", "x", "3", "pear", "extra" })
+                row.CreateCell(row.Cells.Count).SetCellValue(text);
+            using (var stream = File.Create(path))
+                book.Write(stream);
+
+            Assert.Equal(new Dictionary<string, string> { { "Name", "pear" }, { "Qty", "3" } }, BVExcelLoader.LoadExcelFileWithTables(path).Single());
+        }
+
+        // A SpreadsheetML (Excel 2003 XML) file with the given ss:Row elements under a header row.
+        private string ExcelXml(string rows)
+        {
+            string path = Path.Combine(dir, "sheet.xml");
+            File.WriteAllText(path, "<Workbook xmlns=\"urn:schemas-microsoft-com:office:spreadsheet\" xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\">"
+                + "<Worksheet ss:Name=\"S\"><Table>" + rows + "</Table></Worksheet></Workbook>");
+            return path;
+        }
+
+        [Fact]
+        public void ReadExcelXML_EmptyRowAmongDataRows_Skipped()
+        {
+            DataTable table = BVExcelReader.ReadExcelXML(ExcelXml("<Row><Cell><Data>Name</Data></Cell></Row>"
+                + "<Row><Cell><Data>apple</Data></Cell></Row><Row/><Row><Cell><Data>pear</Data></Cell></Row>"));
+
+            Assert.Equal(new object[] { "apple", "pear" }, table.Rows.Cast<DataRow>().Select(r => r["Name"]));
+        }
+
+        [Fact]
+        public void ReadExcelXML_HeaderGapWiderRowAndRepeatedHeader_Loads()
+        {
+            DataTable table = BVExcelReader.ReadExcelXML(ExcelXml("<Row><Cell><Data>Name</Data></Cell><Cell ss:Index=\"3\"><Data>Qty</Data></Cell><Cell><Data>Name</Data></Cell></Row>"
+                + "<Row><Cell><Data>apple</Data></Cell><Cell><Data>x</Data></Cell><Cell><Data>3</Data></Cell><Cell><Data>pear</Data></Cell><Cell><Data>extra</Data></Cell></Row>"));
+
+            Assert.Equal(new[] { "Name", "Qty" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new object[] { "pear", "3" }, table.Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
         public void ProtectExcelFile_ProtectsEverySheet_KeepsFormatAndCells()
         {
             var sheets = new List<Sheet> { new Sheet { name = "First", value = "a,b" }, new Sheet { name = "Second", value = "c,d" } };
@@ -239,6 +331,18 @@ namespace DralaNo.Tests
             Assert.Equal(text + text, File.ReadAllText(path));
             BVExcelWriter.ExportDataTableToCSV(Fruit(), path);
             Assert.Equal(text, File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void ExportDataTableToCSV_QuoteInValueDoubled()
+        {
+            string path = Path.Combine(dir, "pipe.csv");
+            var table = new DataTable();
+            table.Columns.Add("Size");
+            table.Rows.Add("5\" pipe");
+
+            BVExcelWriter.ExportDataTableToCSV(table, path);
+            Assert.Equal("\"Size\"\n\"5\"\" pipe\"\n", File.ReadAllText(path));
         }
     }
 }

@@ -91,7 +91,7 @@ namespace DralaNo
                             cellValue = string.Empty;
                         }
 
-                        currentLineStringBuilder.Append(cellValue);
+                        currentLineStringBuilder.Append(QuoteCsvField(cellValue, seperateChar));
                         // The separator follows every value, including the last one, so each line
                         // ends with the separator; an input of three columns gives "a,b,c," per
                         // line.
@@ -130,7 +130,8 @@ namespace DralaNo
                     int cellsCount = excelSheet.Rows[0].Cells.Count();
 
                     // Counts the contiguous cells in the first row from index 0; the loop stops at
-                    // the first missing cell and leaves the index two past the last present cell.
+                    // the first missing cell and leaves the index two past the last present cell,
+                    // one more than the count of those cells.
                     WorksheetCell lastStringColumn = excelSheet.Rows[0].Cells.ElementAtOrDefault(0);
                     int lastStringColumnIndex = 1;
                     while (lastStringColumn != null)
@@ -138,10 +139,7 @@ namespace DralaNo
                         lastStringColumn = excelSheet.Rows[0].Cells.ElementAtOrDefault(lastStringColumnIndex);
                         lastStringColumnIndex++;
                     }
-                    // Because of the extra increment, countColumns is one more than the number of
-                    // present header cells, so every line gets one more trailing separator than in
-                    // ConvertExcelFileIntoCSV.
-                    int countColumns = lastStringColumnIndex;
+                    int countColumns = lastStringColumnIndex - 1;
                     foreach (var currentRow in excelSheet.Rows)
                     {
                         StringBuilder currentLineStringBuilder = new StringBuilder();
@@ -156,7 +154,7 @@ namespace DralaNo
                             // text first, so column positions stay aligned.
                             if (!string.IsNullOrEmpty(cellValue))
                             {
-                                currentLineStringBuilder.Append(cellValue);
+                                currentLineStringBuilder.Append(QuoteCsvField(cellValue, seperateChar));
                                 currentLineStringBuilder.Append(seperateChar);
                             }
                             else
@@ -172,10 +170,8 @@ namespace DralaNo
 
             if (willExportToFile)
             {
-                string extension = Path.GetExtension(filepath);
-                // Replace swaps every occurrence of the extension text in the path, not just the
-                // ending; a path with no extension makes Replace receive an empty string.
-                File.WriteAllText(filepath.Replace(extension, ".csv"), currentWholeStringBuilder.ToString());
+                // Only the file name's own extension is swapped for .csv; a path without one gets it added.
+                File.WriteAllText(Path.ChangeExtension(filepath, ".csv"), currentWholeStringBuilder.ToString());
             }
             return currentWholeStringBuilder.ToString();
         }
@@ -210,7 +206,7 @@ namespace DralaNo
 
                             if (!string.IsNullOrEmpty(cellValue))
                             {
-                                currentLineStringBuilder.Append(cellValue);
+                                currentLineStringBuilder.Append(QuoteCsvField(cellValue, seperateChar));
                                 currentLineStringBuilder.Append(seperateChar);
                             }
                             else
@@ -226,12 +222,24 @@ namespace DralaNo
 
             if (willExportToFile)
             {
-                string extension = Path.GetExtension(filepath);
                 // Saves beside the source with a .csv extension, overwriting any file of that
                 // name.
-                File.WriteAllText(filepath.Replace(extension, ".csv"), currentWholeStringBuilder.ToString());
+                File.WriteAllText(Path.ChangeExtension(filepath, ".csv"), currentWholeStringBuilder.ToString());
             }
             return currentWholeStringBuilder.ToString();
+        }
+
+        /// <summary>
+        /// Quotes a cell text that holds the separator, a quote or a line break, doubling its quotes,
+        /// so it stays one CSV field.
+        /// </summary>
+        private static string QuoteCsvField(string cellValue, string seperateChar)
+        {
+            if (cellValue.Contains(seperateChar) || cellValue.IndexOfAny(new[] { '"', '\r', '\n' }) >= 0)
+            {
+                return "\"" + cellValue.Replace("\"", "\"\"") + "\"";
+            }
+            return cellValue;
         }
 
         public static List<Dictionary<string, string>> LoadExcelFileWithTables(string filepath)
@@ -246,8 +254,8 @@ namespace DralaNo
         }
 
         /// <summary>
-        /// Turns each row after the very first into a dictionary keyed by the header texts of that
-        /// first row.
+        /// Turns each row after a sheet's first row into a dictionary keyed by the header texts of that
+        /// sheet's first row.
         /// </summary>
         public static List<Dictionary<string, string>> LoadExcelFileWithTables(Stream stream)
         {
@@ -256,12 +264,14 @@ namespace DralaNo
 
             Workbook wb = Workbook.Load(stream);
 
-            // rowIndex is not reset per sheet, so only the first sheet's first row is a header;
-            // later sheets' first rows are read as data using those headers.
+            // rowIndex and the headers start again for each sheet, so each sheet's first row is its
+            // header row.
             int rowIndex = 0;
-            List<string> headerList = new List<string>();
+            Dictionary<int, string> headerList = new Dictionary<int, string>();
             foreach (Worksheet excelSheet in wb.Worksheets)
             {
+                rowIndex = 0;
+                headerList.Clear();
                 foreach (WorksheetRow dataRow in excelSheet.Rows)
                 {
                     Dictionary<string, string> currentTable = new Dictionary<string, string>();
@@ -273,21 +283,20 @@ namespace DralaNo
                             string cellValue = dataCell.Value?.ToString();
                             if (!string.IsNullOrEmpty(cellValue))
                             {
-                                // Empty header cells are skipped, so headerList shifts left past a
-                                // gap and later columns pair with the wrong header, or go out of
-                                // range.
-                                headerList.Add(cellValue);
+                                // Each header text is kept under its own column index; empty header
+                                // cells give no entry.
+                                headerList[dataCell.ColumnIndex] = cellValue;
                             }
                         }
                         else
                         {
                             string cellValue = dataCell.Value?.ToString();
-                            if (!string.IsNullOrEmpty(cellValue))
+                            if (!string.IsNullOrEmpty(cellValue) && headerList.ContainsKey(dataCell.ColumnIndex))
                             {
-                                // Uses the cell's column index against headerList; a data row wider
-                                // than the header list throws, and duplicate header texts throw from
-                                // Dictionary.Add.
-                                currentTable.Add(headerList[dataCell.ColumnIndex], cellValue);
+                                // Uses the cell's column index against headerList; a cell with no
+                                // header is left out, and of repeated header texts the later column
+                                // keeps its value.
+                                currentTable[headerList[dataCell.ColumnIndex]] = cellValue;
                             }
                         }
 

@@ -21,7 +21,8 @@ namespace DralaNo
         ///  var fields = new Dictionary&lt;string, string&gt; { { "EmpId", "Employee ID" }, { "FirstName", "First Name" } };
         ///  string csvString = CSVExporter.ExportListToCSV(employees, fields);
         ///
-        /// Properties that are not found are written as empty values; string values are quoted.
+        /// Properties that are not found are written as empty values; string values, and other values
+        /// whose text holds the separator, are quoted with their inner quotes doubled.
         /// </summary>
         public static string ExportListToCSV<T>(IEnumerable<T> listToExport, Dictionary<string, string> fieldsToExport, string seperateChar = ",")
         {
@@ -41,8 +42,8 @@ namespace DralaNo
                 string seperator = "";
                 var headerLine = new StringBuilder();
                 var fakeObject = listToExport.First();
-                // Properties are taken from the first item's runtime type, so items of other types
-                // get empty columns where names don't match.
+                // Properties are taken again from each item's runtime type below, so items of other
+                // types get empty columns where names don't match.
                 var properties = fakeObject.GetType().GetProperties();
 
                 foreach (var field in fieldsToExport)
@@ -61,6 +62,7 @@ namespace DralaNo
                 foreach (var item in listToExport)
                 {
                     seperator = "";
+                    properties = item.GetType().GetProperties();
 
                     var currentLine = new StringBuilder();
                     //For each object in the list, we will now loop through each of the desired columns (properties) and print that value assigned to that object
@@ -76,13 +78,13 @@ namespace DralaNo
                             if (property.PropertyType == typeof(string))
                             {
 
-                                // String values are wrapped in quotes without escaping inner
-                                // quotes, so a value containing a quote breaks the field.
-                                currentLine.Append(seperator).Append("\"").Append(currentValue).Append("\"");
+                                // String values are wrapped in quotes, inner quotes doubled.
+                                currentLine.Append(seperator).Append("\"").Append(currentValue.Replace("\"", "\"\"")).Append("\"");
                             }
                             else
                             {
-                                currentLine.Append(seperator).Append(currentValue);
+                                // A value whose text holds the separator (a decimal comma, say) is quoted.
+                                currentLine.Append(seperator).Append(currentValue.Contains(seperateChar) ? "\"" + currentValue.Replace("\"", "\"\"") + "\"" : currentValue);
                             }
 
                             // The separator is set after the first field so no leading separator
@@ -157,6 +159,7 @@ namespace DralaNo
                 foreach (var item in listToExport)
                 {
                     seperator = "";
+                    properties = item.GetType().GetProperties();
                     string forceDataAsExcelStringPrefix = "";
                     if (usePrefixForSpecialData)
                     {
@@ -178,7 +181,7 @@ namespace DralaNo
                                 // instead of "".
                                 if (!string.IsNullOrEmpty(currentValue))
                                 {
-                                    currentLine.Append(seperator).Append("\"").Append(forceDataAsExcelStringPrefix).Append(currentValue).Append("\"");
+                                    currentLine.Append(seperator).Append("\"").Append(forceDataAsExcelStringPrefix).Append(currentValue.Replace("\"", "\"\"")).Append("\"");
                                 }
                                 else
                                 {
@@ -187,7 +190,8 @@ namespace DralaNo
                             }
                             else
                             {
-                                currentLine.Append(seperator).Append(currentValue);
+                                // A value whose text holds the separator (a decimal comma, say) is quoted.
+                                currentLine.Append(seperator).Append(currentValue.Contains(seperateChar) ? "\"" + currentValue.Replace("\"", "\"\"") + "\"" : currentValue);
                             }
 
                             seperator = seperateChar;
@@ -195,13 +199,6 @@ namespace DralaNo
                         }
                         else
                         {
-                            if (usePrefixForSpecialData)
-                            {
-                                // When prefixing is on, this apostrophe goes before the separator,
-                                // so it lands at the end of the previous field, or at the start of
-                                // the line for the first field.
-                                currentLine.Append(forceDataAsExcelStringPrefix);
-                            }
                             string dummyValue = "";
                             // A dotted key such as "Address.City" is not a direct property, so it
                             // is resolved through the object graph.
@@ -210,7 +207,7 @@ namespace DralaNo
                                 dummyValue = GetPropValueNestedLevel(item, field.Key)?.ToString();
                                 if (!string.IsNullOrEmpty(dummyValue))
                                 {
-                                    currentLine.Append(seperator).Append("\"").Append(forceDataAsExcelStringPrefix).Append(dummyValue).Append("\"");
+                                    currentLine.Append(seperator).Append("\"").Append(forceDataAsExcelStringPrefix).Append(dummyValue.Replace("\"", "\"\"")).Append("\"");
                                 }
                                 else
                                 {

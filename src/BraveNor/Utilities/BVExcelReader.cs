@@ -43,7 +43,7 @@ namespace BraveNor.Utilities
             }
             catch
             {
-
+                throw;
             }
             finally
             {
@@ -73,7 +73,7 @@ namespace BraveNor.Utilities
             }
             catch
             {
-
+                throw;
             }
             finally
             {
@@ -90,7 +90,7 @@ namespace BraveNor.Utilities
 
         public static void LoadSheetUsingReader(string fileName, string sheetName, bool HasHeaderRow)
         {
-            string ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + fileName + "; Extended Properties=\"Excel 8.0;HDR=Yes;IMEX=1\"";
+            string ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + fileName + "; Extended Properties=\"Excel 8.0;HDR=" + (HasHeaderRow ? "Yes" : "No") + ";IMEX=1\"";
 
             using (DbConnection connection = DbProviderFactories.GetFactory("System.Data.OleDb").CreateConnection())
             {
@@ -144,7 +144,14 @@ namespace BraveNor.Utilities
                 {
                     if (rowCount == -1)
                     {
-                        dt.Columns.Add(cell.InnerText);
+                        // Header cells after an empty one carry ss:Index too; a repeated header
+                        // text names one column.
+                        if (cell.Attributes["ss:Index"] != null)
+                        {
+                            maxCol = int.Parse(cell.Attributes["ss:Index"].InnerText) - 1;
+                        }
+                        if (!dictColName.ContainsValue(cell.InnerText))
+                            dt.Columns.Add(cell.InnerText);
                         dictColName[maxCol++] = cell.InnerText;
 
                     }
@@ -155,11 +162,15 @@ namespace BraveNor.Utilities
                             maxCol = int.Parse(cell.Attributes["ss:Index"].InnerText) - 1;
                         }
 
-                        SetCol(dt, rowCount, dictColName[maxCol++], cell.InnerText, typeof(string));
+                        // A cell with no header cell above it has no column name, and SetCol leaves it out.
+                        dictColName.TryGetValue(maxCol++, out string colName);
+                        SetCol(dt, rowCount, colName, cell.InnerText, typeof(string));
 
                     }
                 }
-                rowCount++;
+                // The next data row goes after the rows the table holds, so a row that set no cell
+                // (an empty ss:Row) leaves no gap.
+                rowCount = dt.Rows.Count;
             }
 
             return dt;
@@ -241,7 +252,7 @@ namespace BraveNor.Utilities
                         }
                     }
                     catch (Exception ex)
-                    { }
+                    { throw; }
                 }
 
             return column;

@@ -34,7 +34,7 @@ namespace BraveNor.Utilities
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < table.Columns.Count; i++)
             {
-                sb.Append("\"" + table.Columns[i].ColumnName + "\"");
+                sb.Append("\"" + table.Columns[i].ColumnName.Replace("\"", "\"\"") + "\"");
                 sb.Append(i == table.Columns.Count - 1 ? "\n" : ",");
             }
 
@@ -42,7 +42,7 @@ namespace BraveNor.Utilities
             {
                 for (int i = 0; i < table.Columns.Count; i++)
                 {
-                    sb.Append(string.Concat("\"" + row[i].ToString() + "\""));
+                    sb.Append(string.Concat("\"" + row[i].ToString().Replace("\"", "\"\"") + "\""));
                     sb.Append(i == table.Columns.Count - 1 ? "\n" : ",");
                 }
             }
@@ -177,7 +177,9 @@ namespace BraveNor.Utilities
             }
 
 
-            if (isHeaderSquareDrop != null) { 
+            // Header pairs two to a row, only when no vertical or horizontal layout was asked for,
+            // so the pairs are written once.
+            if (isHeaderSquareDrop == true && isHeaderVertical == null) { 
 
             int i = 0;
             foreach (KeyValuePair<string, string> element in headers)
