@@ -50,7 +50,7 @@ namespace DralaNo.Tests
 
         private static string[] TempFiles() => Directory.GetFiles(Path.GetTempPath(), "*.pdf").Concat(Directory.GetFiles(Path.GetTempPath(), "*.gif")).ToArray();
 
-        // The in-memory methods leave their barcode GIFs in the temp folder; the tests remove them.
+        // Removes the temp files a call leaves, should it leave any.
         private static byte[] RemovingNewTempFiles(Func<byte[]> make)
         {
             var before = TempFiles();
@@ -105,6 +105,37 @@ namespace DralaNo.Tests
             var pages = Pages(pdf);
             Assert.Equal(new[] { "Beta", "Beta", "Alpha", "Alpha" }, pages.Select(p => p.Item1.Trim()));
             Assert.All(pages, p => Assert.Equal(1, p.Item2));
+        }
+
+        [Fact]
+        public void GetPdfLabelByHTMLTemplateMemoryParallel_ValueWithoutTagValues_WithHazards_OtherLabelsStay()
+        {
+            var hazards = new List<SampleProductHazard> { new SampleProductHazard { BelongsTo = "Sample", RecordID = "R1", UNNumber = "1993" } };
+            var pdf = RemovingNewTempFiles(() => new BVPdfLabelGenerator(3, 4, Template, 1)
+                .GetPdfLabelByHTMLTemplateMemoryParallel(TwoRecords(), "Sample", new List<string> { "UR1", "UR9", "UR2" }, hazards));
+
+            Assert.Equal(new[] { "Alpha", "Beta" }, Pages(pdf).Select(p => p.Item1.Trim()));
+        }
+
+        [Fact]
+        public void GetPdfLabelByHTMLTemplate_TemplateFailsToParse_ReturnsNull()
+        {
+            // The image file is missing, so parsing the label throws while the document is open.
+            var generator = new BVPdfLabelGenerator(3, 4, "<p>#Name</p><img src=\"no-such-image.gif\" />", 1);
+            Assert.Null(RemovingNewTempFiles(() => generator.GetPdfLabelByHTMLTemplate(TwoRecords(), "Sample", new List<string> { "R1" }, null)));
+            Assert.Null(RemovingNewTempFiles(() => generator.GetPdfLabelByHTMLTemplateMemory(TwoRecords(), "Sample", new List<string> { "R1" }, null)));
+        }
+
+        [Fact]
+        public void GetPDFLabelByVariousHTMLTemplate_SampleDescriptionWithMarkupCharacters_PrintedAsText()
+        {
+            var records = new List<Tuple<string, string, List<ObjectTagValue>>>
+            {
+                Tuple.Create("R1", "<p>#SampleDescription</p>", new List<ObjectTagValue> { new ObjectTagValue { Tag = "SampleDescription", Value = "Salt & <b>pepper</b>" } }),
+            };
+            var pdf = new BVPdfLabelGenerator(3, 4, null, 1).GetPDFLabelByVariousHTMLTemplate(records, "Sample", null);
+
+            Assert.Equal(new[] { "Salt & <b>pepper</b>" }, Pages(pdf).Select(p => p.Item1.Trim()));
         }
 
         [Fact]

@@ -175,6 +175,25 @@ namespace DralaNo.Tests
         }
 
         [Fact]
+        public void GetXMLOutput_FromDictionaries_RelationKeysWithDifferentNames()
+        {
+            string schemaText = "<DataSet><DisplayName>Batch</DisplayName><AddDeclaration>false</AddDeclaration><RootAttributes /><DataTables>"
+                + Table("SampleRow", "Sample", P("Id", "Id")) + Table("ResultRow", "Result", P("SampleRef", "SampleRef", false), P("Value", "Value"))
+                + "</DataTables><Relations><Relation><Name>SampleResult</Name><ParentName>Sample</ParentName><ParentFields><Field>Id</Field></ParentFields>"
+                + "<ChildName>Result</ChildName><ChildFields><Field>SampleRef</Field></ChildFields></Relation></Relations></DataSet>";
+            var data = new Dictionary<string, List<Dictionary<string, string>>>
+            {
+                { "SampleRow", new List<Dictionary<string, string>> { new Dictionary<string, string> { { "Id", "S1" } } } },
+                { "ResultRow", new List<Dictionary<string, string>> {
+                    new Dictionary<string, string> { { "SampleRef", "S1" }, { "Value", "7" } },
+                    new Dictionary<string, string> { { "SampleRef", "S9" }, { "Value", "8" } } } },
+            };
+
+            XElement root = XElement.Parse(BVXMLExporter.GetXMLOutput(XMLSerializer.Deserialize<XMLDataSet>(schemaText), data));
+            Assert.Equal(new[] { "7" }, root.Element("Sample").Elements("Result").Select(r => (string)r.Element("Value")));
+        }
+
+        [Fact]
         public void GetXMLOutputMixMode_AddsGeneralInfoAndTheSchemaEncoding()
         {
             string schemaText = "<DataSet><DisplayName>Mix</DisplayName><Encoding>ISO-8859-1</Encoding><RootAttributes />"
@@ -207,6 +226,21 @@ namespace DralaNo.Tests
             finally
             {
                 BVXMLExporter.CurrentEncoding = "UTF-8";
+            }
+        }
+
+        [Fact]
+        public void GetXMLOutputMixMode_SameSchemaTwice_SameHeaderOrder()
+        {
+            XMLDataSet schema = XMLSerializer.Deserialize<XMLDataSet>("<DataSet><DisplayName>Mix</DisplayName><RootAttributes />"
+                + "<RootElements><Output><FieldName>Sender</FieldName></Output><Output><FieldName>Sent</FieldName></Output></RootElements>"
+                + "<DataSources><DataSource><DataSourceName>GeneralInfo</DataSourceName></DataSource></DataSources><DataTables /><Relations /></DataSet>");
+            var data = new Dictionary<string, List<Dictionary<string, string>>> { { "GeneralInfo", new List<Dictionary<string, string>>() } };
+
+            for (int call = 1; call <= 2; call++)
+            {
+                string xml = BVXMLExporter.GetXMLOutputMixMode(schema, data, new Dictionary<string, List<object>>());
+                Assert.Equal(new[] { "Sender", "Sent" }, XDocument.Parse(xml).Root.Elements().Select(e => e.Name.LocalName));
             }
         }
 

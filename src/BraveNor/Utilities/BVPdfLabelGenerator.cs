@@ -32,7 +32,7 @@ namespace BraveNor.Utilities
         string tempFilePath = string.Empty;
         string hazardFilePath = string.Empty;
         string bvlogoPath = string.Empty;
-        private System.Collections.Generic.List<string> generatedBarcodes = new System.Collections.Generic.List<string>();
+        private ConcurrentBag<string> generatedBarcodes = new ConcurrentBag<string>();
 
         public BVPdfLabelGenerator(float height, float width, string htmlTemplate, int quantity)
         {
@@ -71,6 +71,7 @@ namespace BraveNor.Utilities
             PdfWriter writer = null;
             Document doc = null;
             bool includeHazard = false;
+            string pdfFilePath = null;
 
             try
             {
@@ -83,7 +84,7 @@ namespace BraveNor.Utilities
 
                 // A GUID name keeps concurrent calls from writing to the same temp PDF.
                 string uniqueName = Guid.NewGuid().ToString();
-                string pdfFilePath = Path.Combine(tempFilePath, string.Format("{0}.pdf", uniqueName));
+                pdfFilePath = Path.Combine(tempFilePath, string.Format("{0}.pdf", uniqueName));
                 // All four page margins are 5 points.
                 doc = new Document(new Rectangle(labelWidth, labelHeight), 5, 5, 5, 5);
 
@@ -158,25 +159,34 @@ namespace BraveNor.Utilities
             catch (Exception ex)
             {
                 BVLogger.LogException("Error in generating pdf using html template", ex);
+                ClearTemp(pdfFilePath);
             }
             finally
             {
                 // Safety net for paths that throw before the normal Close. Here the document is
-                // still open.
-                if (doc != null && doc.IsOpen())
+                // still open, but the using block has already closed the stream, so closing the
+                // document and the writer throws again. That is dropped, as the first failure is
+                // logged above.
+                try
                 {
-                    doc.Close();
-                    doc.Dispose();
+                    if (doc != null && doc.IsOpen())
+                    {
+                        doc.Close();
+                        doc.Dispose();
+                    }
+                    if (stream != null)
+                    {
+                        stream.Close();
+                        stream.Dispose();
+                    }
+                    if (writer != null)
+                    {
+                        writer.Close();
+                        writer.Dispose();
+                    }
                 }
-                if (stream != null)
+                catch (Exception)
                 {
-                    stream.Close();
-                    stream.Dispose();
-                }
-                if (writer != null)
-                {
-                    writer.Close();
-                    writer.Dispose();
                 }
             }
             return ret;
@@ -184,7 +194,7 @@ namespace BraveNor.Utilities
 
         /// <summary>
         /// Same output as GetPdfLabelByHTMLTemplate, but the PDF is built in memory and no temp PDF
-        /// is written. Barcode GIFs are still written to disk and are not removed by this method.
+        /// is written. Barcode GIFs are still written to disk, and are removed at the end.
         /// </summary>
         public byte[] GetPdfLabelByHTMLTemplateMemory(List<ObjectTagValue> objectTagValues, string labelFor, List<string> paramValues, List<SampleProductHazard> sampleProductHazards, bool isForceClearNonDataTags = false)
         {
@@ -262,22 +272,32 @@ namespace BraveNor.Utilities
             }
             finally
             {
-                if (doc != null && doc.IsOpen())
+                // As in GetPdfLabelByHTMLTemplate, closing after a failure throws again and is
+                // dropped.
+                try
                 {
-                    doc.Close();
-                    doc.Dispose();
+                    if (doc != null && doc.IsOpen())
+                    {
+                        doc.Close();
+                        doc.Dispose();
+                    }
+                    if (stream != null)
+                    {
+                        stream.Close();
+                        stream.Dispose();
+                    }
+                    if (writer != null)
+                    {
+                        writer.Close();
+                        writer.Dispose();
+                    }
                 }
-                if (stream != null)
+                catch (Exception)
                 {
-                    stream.Close();
-                    stream.Dispose();
-                }
-                if (writer != null)
-                {
-                    writer.Close();
-                    writer.Dispose();
                 }
             }
+            // There is no temp PDF here, so only the barcode GIFs are deleted.
+            ClearTemp(null);
             return ret;
         }
 
@@ -318,7 +338,7 @@ namespace BraveNor.Utilities
                         {
                             // Hazards are still looked up by RecordID, which is taken from the
                             // record's first tag value.
-                            string recordID = objTagValues.FirstOrDefault().RecordID;
+                            string recordID = objTagValues.FirstOrDefault()?.RecordID;
                             sampleProductHazard = sampleProductHazards.FirstOrDefault(f => f.BelongsTo == labelFor && f.RecordID == recordID);
                         }
                         if (objTagValues != null && objTagValues.Count > 0)
@@ -339,6 +359,12 @@ namespace BraveNor.Utilities
                                     localDoc.NewPage();
                                 }
                             }
+                        }
+                        // A value with no tag values has no pages, and closing its document would
+                        // throw, so it is left out here.
+                        if (objTagValues.Count == 0)
+                        {
+                            return;
                         }
                         localDoc.Close();
                         byte[] tb = localStream.ToArray();
@@ -384,6 +410,8 @@ namespace BraveNor.Utilities
             {
                 BVLogger.LogException("Error in generating pdf using html template", ex);
             }
+            // There is no temp PDF here, so only the barcode GIFs are deleted.
+            ClearTemp(null);
             return ret;
         }
 
@@ -429,6 +457,7 @@ namespace BraveNor.Utilities
             PdfWriter writer = null;
             Document doc = null;
             bool includeHazard = false;
+            string pdfFilePath = null;
 
             try
             {
@@ -437,7 +466,7 @@ namespace BraveNor.Utilities
                     includeHazard = true;
                 }
                 string uniqueName = Guid.NewGuid().ToString();
-                string pdfFilePath = Path.Combine(tempFilePath, string.Format("{0}.pdf", uniqueName));
+                pdfFilePath = Path.Combine(tempFilePath, string.Format("{0}.pdf", uniqueName));
                 doc = new Document(new Rectangle(labelWidth, labelHeight), 5, 5, 5, 5);
 
                 using (stream = new FileStream(pdfFilePath, FileMode.OpenOrCreate))
@@ -489,23 +518,32 @@ namespace BraveNor.Utilities
             catch (Exception ex)
             {
                 BVLogger.LogException("Error in generating pdf using html template", ex);
+                ClearTemp(pdfFilePath);
             }
             finally
             {
-                if (doc != null && doc.IsOpen())
+                // As in GetPdfLabelByHTMLTemplate, closing after a failure throws again and is
+                // dropped.
+                try
                 {
-                    doc.Close();
-                    doc.Dispose();
+                    if (doc != null && doc.IsOpen())
+                    {
+                        doc.Close();
+                        doc.Dispose();
+                    }
+                    if (stream != null)
+                    {
+                        stream.Close();
+                        stream.Dispose();
+                    }
+                    if (writer != null)
+                    {
+                        writer.Close();
+                        writer.Dispose();
+                    }
                 }
-                if (stream != null)
+                catch (Exception)
                 {
-                    stream.Close();
-                    stream.Dispose();
-                }
-                if (writer != null)
-                {
-                    writer.Close();
-                    writer.Dispose();
                 }
             }
             return ret;
@@ -542,6 +580,7 @@ namespace BraveNor.Utilities
                         var imGr = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr.Save(templatePath, ImageFormat.Gif);
+                        imGr.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         // The path is recorded so ClearTemp can delete it later.
                         generatedBarcodes.Add(templatePath);
@@ -553,6 +592,7 @@ namespace BraveNor.Utilities
                         var imGr1 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr1.Save(templatePath, ImageFormat.Gif);
+                        imGr1.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -563,6 +603,7 @@ namespace BraveNor.Utilities
                         var imGr2 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr2.Save(templatePath, ImageFormat.Gif);
+                        imGr2.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -573,6 +614,7 @@ namespace BraveNor.Utilities
                         var imGr3 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr3.Save(templatePath, ImageFormat.Gif);
+                        imGr3.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -583,6 +625,7 @@ namespace BraveNor.Utilities
                         var imGr4 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr4.Save(templatePath, ImageFormat.Gif);
+                        imGr4.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -593,6 +636,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -603,6 +647,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode1 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode1.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode1.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -613,6 +658,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode2 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode2.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode2.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -623,6 +669,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode3 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode3.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode3.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -633,6 +680,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode4 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode4.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode4.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -722,7 +770,7 @@ namespace BraveNor.Utilities
 
         /// <summary>
         /// Same replacement rules as ReplaceTagWithHTMLValues, but against the supplied template.
-        /// The default case inserts values without any HTML encoding.
+        /// As there, the default case HTML-encodes only SampleDescription and ProductGrade values.
         /// </summary>
         private string ReplaceTagWithValues(List<ObjectTagValue> objectTagValueList, string htmlTemplateToUse, SampleProductHazard sampleProductHazard) 
         {
@@ -745,6 +793,7 @@ namespace BraveNor.Utilities
                         var imGr = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr.Save(templatePath, ImageFormat.Gif);
+                        imGr.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -755,6 +804,7 @@ namespace BraveNor.Utilities
                         var imGr1 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr1.Save(templatePath, ImageFormat.Gif);
+                        imGr1.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -765,6 +815,7 @@ namespace BraveNor.Utilities
                         var imGr2 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr2.Save(templatePath, ImageFormat.Gif);
+                        imGr2.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -775,6 +826,7 @@ namespace BraveNor.Utilities
                         var imGr3 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr3.Save(templatePath, ImageFormat.Gif);
+                        imGr3.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -785,6 +837,7 @@ namespace BraveNor.Utilities
                         var imGr4 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
                         imGr4.Save(templatePath, ImageFormat.Gif);
+                        imGr4.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -795,6 +848,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -805,6 +859,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode1 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode1.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode1.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -815,6 +870,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode2 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode2.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode2.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -825,6 +881,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode3 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode3.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode3.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -835,6 +892,7 @@ namespace BraveNor.Utilities
                         var imGr_Barcode4 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
                         imGr_Barcode4.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode4.Dispose();
                         resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
                         generatedBarcodes.Add(templatePath);
                         break;
@@ -873,9 +931,10 @@ namespace BraveNor.Utilities
                         else
                             resultHTML = resultHTML.Replace("#" + ot.Tag, string.Empty);
                         break;
-                    // No encoding is applied here, so values are inserted verbatim into the HTML.
+                    // As in ReplaceTagWithHTMLValues, only these two fields are HTML-encoded. Every
+                    // other value is inserted verbatim into the HTML.
                     default:
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, ot.Value);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, ot.Tag == "SampleDescription" || ot.Tag == "ProductGrade" ? WebUtility.HtmlEncode(ot.Value) : ot.Value);
                         break;
                 }
             }
@@ -916,7 +975,9 @@ namespace BraveNor.Utilities
             barcode39.Code = data;
             barcode39.Font = BaseFont.CreateFont("Helvetica", "winansi", false);
 
-            var imgTarget = new Bitmap(barcode39.CreateDrawingImage(Color.Black, Color.White));
+            var drawingImage = barcode39.CreateDrawingImage(Color.Black, Color.White);
+            var imgTarget = new Bitmap(drawingImage);
+            drawingImage.Dispose();
             // The comparison is case-sensitive and exact. Any orientation other than "Horizontal"
             // is rotated 90 degrees clockwise.
             if (Orientation.Equals("Horizontal") == false)
@@ -949,6 +1010,7 @@ namespace BraveNor.Utilities
                     // that the templates reference.
                     Image returnImage = Image.FromStream(memStream);
                     returnImage.Save(hazardImageFile);
+                    returnImage.Dispose();
                 }
 
             }

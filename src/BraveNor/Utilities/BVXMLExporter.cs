@@ -326,9 +326,9 @@ namespace BraveNor.Utilities
                     childColumns.Add(childTabel.Columns[field]);
                 }
                 // Rows whose key has no parent are removed first, because the constraint added
-                // below would otherwise throw. Only the first child field is checked, against a
-                // parent column with the same name.
-                List<DataRow> invalidRows = GetInvalidRowInChildTable(parentTabel, childTabel, relation.ChildFields.FirstOrDefault());
+                // below would otherwise throw. Only the first child field is checked, against the
+                // first parent field.
+                List<DataRow> invalidRows = GetInvalidRowInChildTable(parentTabel, childTabel, relation.ChildFields.FirstOrDefault(), relation.ParentFields.FirstOrDefault());
                 if (invalidRows.Count > 0)
                 {
                     foreach (DataRow row in invalidRows)
@@ -516,7 +516,7 @@ namespace BraveNor.Utilities
                 {
                     childColumns.Add(childTabel.Columns[field]);
                 }
-                List<DataRow> invalidRows = GetInvalidRowInChildTable(parentTabel, childTabel, relation.ChildFields.FirstOrDefault());
+                List<DataRow> invalidRows = GetInvalidRowInChildTable(parentTabel, childTabel, relation.ChildFields.FirstOrDefault(), relation.ParentFields.FirstOrDefault());
                 if (invalidRows.Count > 0)
                 {
                     foreach (DataRow row in invalidRows)
@@ -576,11 +576,10 @@ namespace BraveNor.Utilities
                 if (allData.ContainsKey("GeneralInfo"))
                 {
                     List<Dictionary<string, string>> sourceData = allData["GeneralInfo"];
-                    // Reverse changes the schema's own list, and the list stays reversed after the
-                    // call. Adding each element with AddFirst in that order puts them at the top
-                    // of the root in the schema's original order.
-                    xmlDataSet.RootElements.Reverse();
-                    foreach (var element in xmlDataSet.RootElements)
+                    // The elements are taken in reverse order, leaving the schema's own list as it
+                    // is. Adding each element with AddFirst in that order puts them at the top of
+                    // the root in the schema's original order.
+                    foreach (var element in Enumerable.Reverse(xmlDataSet.RootElements))
                     {
                         string defaultValue = string.Empty;
                         // Each element takes its value from the first dictionary that holds its
@@ -609,10 +608,10 @@ namespace BraveNor.Utilities
         }
 
         /// <summary>
-        /// Returns the child rows whose key value matches no parent row. The parent table must have
-        /// a column with the same name as the child's key column.
+        /// Returns the child rows whose key value matches no parent row's value in the parent key
+        /// column.
         /// </summary>
-        private static List<DataRow> GetInvalidRowInChildTable(DataTable parentDataTable, DataTable childDataTable, string foreignKeyColumnName)
+        private static List<DataRow> GetInvalidRowInChildTable(DataTable parentDataTable, DataTable childDataTable, string foreignKeyColumnName, string parentKeyColumnName)
         {
             List<DataRow> invalidRows = new List<DataRow>();
             foreach (DataRow row in childDataTable.Rows)
@@ -620,7 +619,7 @@ namespace BraveNor.Utilities
                 string key = row[foreignKeyColumnName] as string;
                 // Single quotes are doubled so the key is read as one string literal. A null key
                 // gives '' in the filter.
-                string filter = string.Format("{0} = '{1}'", foreignKeyColumnName, key?.Replace("'", "''"));
+                string filter = string.Format("{0} = '{1}'", parentKeyColumnName, key?.Replace("'", "''"));
                 DataRow parentRow = parentDataTable.Select(filter).FirstOrDefault();
                 if (parentRow == null)
                 {

@@ -8,8 +8,8 @@ using System.Collections.Generic;
 namespace DralaNo.iTextsharpExtension
 {
     /// <summary>
-    /// Handles img tags whose src is a data URI, which the base processor does not accept. All
-    /// other sources go to the base processor.
+    /// Handles img tags whose src is a data URI, which the base processor does not accept; one
+    /// that is not base64 gives no image. All other sources go to the base processor.
     /// </summary>
     public class CustomImageTagProcessor : iTextSharp.tool.xml.html.Image
     {
@@ -32,7 +32,14 @@ namespace DralaNo.iTextsharpExtension
             if (src.StartsWith("data:image", StringComparison.InvariantCultureIgnoreCase))
             {
                 // data:[<mime type>][;charset=<charset>][;base64],<encoded data>
-                var base64Data = src.Substring(src.IndexOf(",") + 1);
+                // Only base64 data is decoded. Any other data URI yields no image, as an empty
+                // src does.
+                int comma = src.IndexOf(",");
+                if (comma < 0 || !src.Substring(0, comma).EndsWith(";base64", StringComparison.InvariantCultureIgnoreCase))
+                {
+                    return new List<IElement>(1);
+                }
+                var base64Data = src.Substring(comma + 1);
                 var image = iTextSharp.text.Image.GetInstance(Convert.FromBase64String(base64Data));
 
                 var list = new List<IElement>();
