@@ -219,5 +219,16 @@ namespace DralaNo.Tests
             Assert.True(SQCSchedulerEvaluator.CanProcessSchedule(fortnight));
             Assert.Equal(tomorrow, fortnight.NextScheduleOn);
         }
+
+        [Fact]
+        public void CanProcessSchedule_WeeklyFirstCheckKeepsTodayWithFrequency()
+        {
+            // Every 2 weeks on today's weekday: the first check sets today at the start time, not a
+            // later week. The weekly check reads the clock, so the dates follow today.
+            var today = DateTime.UtcNow.Date;
+            var first = At(Week(2, DayOfWeek.Sunday, today.DayOfWeek), today.AddDays(-3).AddHours(8));
+            Assert.False(SQCSchedulerEvaluator.CanProcessSchedule(first));
+            Assert.Equal(today.AddHours(8), first.NextScheduleOn);
+        }
     }
 }

@@ -115,6 +115,13 @@ namespace DralaNo.Tests
         }
 
         [Fact]
+        public void ScientificNotation_NegativeKeepsItsDigits()
+        {
+            Assert.Equal("-1.2 x 10³", XMathStatistic.ScientificNotation("-1200"));
+            Assert.Equal("-5 x 10⁻³", XMathStatistic.ScientificNotation("-0.005"));
+        }
+
+        [Fact]
         public void STDDEV_IsTheSampleDeviation()
         {
             Assert.Equal(2m, XMathStatistic.STDDEV("stddev(2,4,6)"));

@@ -748,6 +748,12 @@ namespace DralaNo
             decimal dataDeciamlValue;
             if (decimal.TryParse(data, out dataDeciamlValue))
             {
+                // A negative value is written as its magnitude with the minus sign in front.
+                if (dataDeciamlValue < 0)
+                {
+                    return "-" + ScientificNotation(data.Replace("-", ""));
+                }
+
                 if (!data.Contains("."))
                 {
                     data = data + ".";
@@ -806,7 +812,7 @@ namespace DralaNo
                 {
                     // For values below 1, the fraction digits are scanned. Leading zeros and the
                     // first nonzero digit each add to the negative exponent, so "0.005" becomes "5
-                    // x 10⁻³". Inputs of 0 or below also take this path.
+                    // x 10⁻³". An input of 0 also takes this path.
                     char[] dataarray = data.Substring(decimalplace + 1, data.Length - decimalplace - 1).ToCharArray();
                     decimalcount = 0;
                     scientificvalue = "";

@@ -66,7 +66,9 @@ namespace BraveNor.Utilities
             }
             catch
             {
-                throw new Exception("Mandatory key (BVApplicationName) not found in Application Setting");
+                // This exception goes along as the inner one, so its message, code and inner
+                // exception are not lost.
+                throw new Exception("Mandatory key (BVApplicationName) not found in Application Setting", this);
             }
         }
 

@@ -81,7 +81,7 @@ namespace BraveNor.Utilities
             cp.GenerateInMemory = true;
             cp.TreatWarningsAsErrors = false;
             cp.OutputAssembly = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AssemblyName);
-            var ExtraReferences = exReferences.Split(',');
+            var ExtraReferences = exReferences.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (ExtraReferences.Count() > 0)
             {
                 for (int i = 0; i < ExtraReferences.Count(); i++)

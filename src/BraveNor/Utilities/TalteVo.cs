@@ -12,7 +12,7 @@ namespace BraveNor.Utilities
         [DllImport("User32.dll")]
         public static extern bool LockWorkStation();
 
-        [DllImport("User32.dll")]
+        [DllImport("User32.dll", SetLastError = true)]
         private static extern bool GetLastInputInfo(ref LASTINPUTINFO plii);
 
         [DllImport("Kernel32.dll")]
@@ -34,11 +34,12 @@ namespace BraveNor.Utilities
         }
 
         /// <summary>
-        /// Get the milliseconds elapsed since the system started
+        /// Get the milliseconds elapsed since the system started, as the unsigned 32-bit count
+        /// that GetLastInputTime also uses, so the two can be compared after 24.9 days.
         /// </summary>
         public static long GetTickCount()
         {
-            return Environment.TickCount;
+            return (uint)Environment.TickCount;
         }
 
         public static long GetLastInputTime()
@@ -50,7 +51,7 @@ namespace BraveNor.Utilities
             // On failure the Win32 error code becomes the exception message.
             if (!GetLastInputInfo(ref lastInPut))
             {
-                throw new Exception(GetLastError().ToString());
+                throw new Exception(Marshal.GetLastWin32Error().ToString());
             }
             // Raw tick value of the last input, on the same clock as GetTickCount, not an idle
             // duration.

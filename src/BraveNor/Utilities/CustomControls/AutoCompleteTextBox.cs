@@ -262,18 +262,18 @@ namespace BraveNor.Utilities.CustomControls
         /// </summary>
         private void SetTextValueBySelection(object obj,bool moveFocus){
             if(popup!=null){
-                InternalClosePopup();                this.Dispatcher.Invoke(new Action(()=>{
+                InternalClosePopup();                this.Dispatcher.BeginInvoke(new Action(()=>{
                 this.Focus();                    if(moveFocus) this.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                                                                                         }),System.Windows.Threading.DispatcherPriority.Background);
             }
-            // If no binding is set on Binding, the popup still closes, but Text stays unchanged.
-            Binding b=BindingOperations.GetBinding(this,BindingProperty);    if(b==null)  return;
+            // If no binding is set on Binding, or no item is chosen (Enter or Tab with nothing
+            // selected), the popup still closes, but Text stays unchanged.
+            Binding b=BindingOperations.GetBinding(this,BindingProperty);    if(b==null || obj==null)  return;
             dummy.DataContext=obj;
             BindingOperations.SetBinding(dummy,TextBox.TextProperty,b);
             suppressEvent=true;
-            // Throws when the binding yields null, for example when obj is null because Enter was
-            // pressed with nothing selected.
-            Text=dummy.GetValue(TextBox.TextProperty).ToString();
+            // A binding that yields null gives an empty text.
+            Text=Convert.ToString(dummy.GetValue(TextBox.TextProperty));
             suppressEvent=false;
             listBox.SelectedIndex=-1;
             this.SelectAll();

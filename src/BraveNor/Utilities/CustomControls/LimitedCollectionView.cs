@@ -61,11 +61,13 @@ namespace BraveNor.Utilities.CustomControls
         }
 
         /// <summary>
-        /// Walks by moving the current item, so it starts at whatever is current and leaves the
-        /// view after the last visible item.
+        /// Walks by moving the current item from the first one, so every walk gives the first
+        /// Limit items and an empty source none, and leaves the view after the last visible item.
         /// </summary>
         IEnumerator IEnumerable.GetEnumerator()
         {
+            if (!MoveCurrentToFirst())
+                yield break;
             do
             {
                 yield return (CurrentItem);

@@ -27,9 +27,10 @@ namespace BraveNor.Utilities.Extension
                 return base.ProvideValue(serviceProvider);
             }
 
+            // The designer gets the property's current value, as the runtime branch returns.
             if (DesignerProperties.GetIsInDesignMode(targetObject))
             {
-                return BindingMode.OneWay;
+                return targetObject.GetValue(targetProperty);
             }
             else
             {

@@ -996,8 +996,9 @@ namespace BraveNor.Utilities.SQC
             }
 
             // Looks ahead startFrom to 7 days in user-local time for the next selected day. A day
-            // whose weight is at or below today's lies in a later week, so WeekFrequency − 1 extra
-            // weeks are added for it. The time of day is then set back to StartOnTime in UTC.
+            // after today whose weight is at or below today's lies in a later week, so
+            // WeekFrequency − 1 extra weeks are added for it; today itself gets none. The time of
+            // day is then set back to StartOnTime in UTC.
             DateTime? CalculateNextSchedule(int startFrom)
             {
                 var nowInUserTime = utcTime.AddHours(scheduleSetting.GetUtcOffset());
@@ -1010,7 +1011,7 @@ namespace BraveNor.Utilities.SQC
                         double subPreScheduleDay = 0;
                         // Indexing today's weight needs every weekday in dayWeights. The loop
                         // above gives each day a weight, so the lookup finds it.
-                        if ((w - dayWeights[nowInUserTime.DayOfWeek]) <= 0)
+                        if (i > 0 && (w - dayWeights[nowInUserTime.DayOfWeek]) <= 0)
                         {
                             subPreScheduleDay = (double)(scheduleSetting.WeekFrequency.Value - 1) * 7;
                         }
