@@ -142,14 +142,14 @@ namespace BraveNor.Utilities
                 maxCol = 0;
                 foreach (XmlElement cell in xCellList)
                 {
+                    // A cell after an empty one, header or data, carries its column in ss:Index.
+                    if (cell.Attributes["ss:Index"] != null)
+                    {
+                        maxCol = int.Parse(cell.Attributes["ss:Index"].InnerText) - 1;
+                    }
                     if (rowCount == -1)
                     {
-                        // Header cells after an empty one carry ss:Index too; a repeated header
-                        // text names one column.
-                        if (cell.Attributes["ss:Index"] != null)
-                        {
-                            maxCol = int.Parse(cell.Attributes["ss:Index"].InnerText) - 1;
-                        }
+                        // A repeated header text names one column.
                         if (!dictColName.ContainsValue(cell.InnerText))
                             dt.Columns.Add(cell.InnerText);
                         dictColName[maxCol++] = cell.InnerText;
@@ -157,11 +157,6 @@ namespace BraveNor.Utilities
                     }
                     else
                     {
-                        if (cell.Attributes["ss:Index"] != null)
-                        {
-                            maxCol = int.Parse(cell.Attributes["ss:Index"].InnerText) - 1;
-                        }
-
                         // A cell with no header cell above it has no column name, and SetCol leaves it out.
                         dictColName.TryGetValue(maxCol++, out string colName);
                         SetCol(dt, rowCount, colName, cell.InnerText, typeof(string));
