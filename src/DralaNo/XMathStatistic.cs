@@ -889,12 +889,12 @@ namespace DralaNo
         }
 
         /// <summary>
-        /// Computes the sample variance with n-1 in a single pass. meanX here holds the running
+        /// Computes the sample variance with n-1 in a single pass. sumX here holds the running
         /// sum, not the mean. For example, 2, 4 and 6 give M2 = 8 and a variance of 4.
         /// </summary>
         public static double Variance(IEnumerable<double> samples)
         {
-            double M2 = 0, meanX = 0, delta;
+            double M2 = 0, sumX = 0, delta;
             ulong n = 0;
 
             using (var enumerator = samples.GetEnumerator())
@@ -902,14 +902,14 @@ namespace DralaNo
                 if (enumerator.MoveNext())
                 {
                     n++;
-                    meanX = enumerator.Current;
+                    sumX = enumerator.Current;
                 }
                 while (enumerator.MoveNext())
                 {
                     n++;
                     var x = enumerator.Current;
-                    meanX += x;
-                    var t = n * x - meanX;
+                    sumX += x;
+                    var t = n * x - sumX;
                     M2 += (t * t) / (n * (n - 1));
                 }
             }
