@@ -894,7 +894,7 @@ namespace DralaNo
         /// </summary>
         public static double Variance(IEnumerable<double> samples)
         {
-            double M2 = 0, sumX = 0, delta;
+            double M2 = 0, sumX = 0;
             ulong n = 0;
 
             using (var enumerator = samples.GetEnumerator())
