@@ -645,9 +645,9 @@ namespace BraveNor.Utilities.SQC
 
             // Turns a day of the year into a calendar date. Day 60 gives 1 March in a common year
             // and 29 February in a leap year. The value is clamped to the range 1 to 365 or 366.
-            DateTime? GetDateForDayOption(int dayOfMonth, int year)
+            DateTime? GetDateForDayOption(int dayOfYear, int year)
             {
-                var currentDayOfMonth = dayOfMonth;
+                var currentDayOfMonth = dayOfYear;
                 if (DateTime.IsLeapYear(year))
                 {
                     monthDays[1] = 29;
@@ -1249,9 +1249,9 @@ namespace BraveNor.Utilities.SQC
             
             // Turns a day of the year into a date at StartOnTime in UTC, clamped to 1 through 365
             // or 366. The month lengths list is shared and is changed here for leap years.
-            DateTime? GetDateForDayOption(int dayOfMonth, int year)
+            DateTime? GetDateForDayOption(int dayOfYear, int year)
             {
-                var currentDayOfMonth = dayOfMonth;
+                var currentDayOfMonth = dayOfYear;
                 if (DateTime.IsLeapYear(year))
                 {
                     monthDays[1] = 29;
