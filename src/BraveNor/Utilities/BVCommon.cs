@@ -390,20 +390,20 @@ namespace BraveNor.Utilities
         /// <returns>True if created, otherwise false.</returns>
         public static bool CreateFolder(string folderPath)
         {
-            var isDeleted = false;
+            var isCreated = false;
             try
             {
                 // CreateDirectory also creates any missing parent folders and succeeds if the
                 // folder already exists, so true does not mean the folder is new.
                 Directory.CreateDirectory(folderPath);
-                isDeleted = true;
+                isCreated = true;
             }
             catch
             {
-                isDeleted = false;
+                isCreated = false;
             }
 
-            return isDeleted;
+            return isCreated;
         }
 
         /// <summary>
