@@ -56,7 +56,7 @@ namespace BraveNor.Utilities
         public static string Decrypt(string cipherString, bool useHashing)
         {
             byte[] keyArray;    // declare here for compatibility with netcore
-            byte[] toEncryptArray = Convert.FromBase64String(cipherString);
+            byte[] toDecryptArray = Convert.FromBase64String(cipherString);
 
             if (useHashing)
             {
@@ -75,7 +75,7 @@ namespace BraveNor.Utilities
             tdes.Padding = PaddingMode.PKCS7;
 
             ICryptoTransform cTransform = tdes.CreateDecryptor();
-            byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+            byte[] resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
             tdes.Clear();
             return UTF8Encoding.UTF8.GetString(resultArray);
         }
