@@ -59,9 +59,7 @@ namespace BraveNor.Utilities
         #region Private Methods
         private CodeDomProvider CreateCompiler()
         {
-            CodeDomProvider compiler;
-            compiler = new Microsoft.CSharp.CSharpCodeProvider();
-            return compiler;
+            return new Microsoft.CSharp.CSharpCodeProvider();
         }
 
         private Assembly BuildAssembly(string AssemblyName, string code, string exReferences)
