@@ -88,10 +88,10 @@ namespace BraveNor.Utilities
                 }
                 // Passing true creates a foreign key constraint. Adding it throws if any child row
                 // has no matching parent row.
-                DataRelation dt = new DataRelation(relation.Name, parentColumns.ToArray(), childColumns.ToArray(), true);
+                DataRelation dataRelation = new DataRelation(relation.Name, parentColumns.ToArray(), childColumns.ToArray(), true);
                 // Nested writes child rows inside their parent's element instead of beside it.
-                dt.Nested = true;
-                resultSet.Relations.Add(dt);
+                dataRelation.Nested = true;
+                resultSet.Relations.Add(dataRelation);
             }
 
             // GetXml writes no declaration, so the result is parsed to let one and the xsi
@@ -158,9 +158,9 @@ namespace BraveNor.Utilities
                 {
                     childColumns.Add(childTabel.Columns[field]);
                 }
-                DataRelation dt = new DataRelation(relation.Name, parentColumns.ToArray(), childColumns.ToArray(), true);
-                dt.Nested = true;
-                resultSet.Relations.Add(dt);
+                DataRelation dataRelation = new DataRelation(relation.Name, parentColumns.ToArray(), childColumns.ToArray(), true);
+                dataRelation.Nested = true;
+                resultSet.Relations.Add(dataRelation);
             }
 
             XDocument doc = XDocument.Parse(resultSet.GetXml());
@@ -337,9 +337,9 @@ namespace BraveNor.Utilities
                     }
                 }
 
-                DataRelation dt = new DataRelation(relation.Name, parentColumns.ToArray(), childColumns.ToArray(), true);
-                dt.Nested = true;
-                resultSet.Relations.Add(dt);
+                DataRelation dataRelation = new DataRelation(relation.Name, parentColumns.ToArray(), childColumns.ToArray(), true);
+                dataRelation.Nested = true;
+                resultSet.Relations.Add(dataRelation);
             }
 
             XDocument doc = XDocument.Parse(resultSet.GetXml());
@@ -525,9 +525,9 @@ namespace BraveNor.Utilities
                     }
                 }
 
-                DataRelation dt = new DataRelation(relation.Name, parentColumns.ToArray(), childColumns.ToArray(), true);
-                dt.Nested = true;
-                resultSet.Relations.Add(dt);
+                DataRelation dataRelation = new DataRelation(relation.Name, parentColumns.ToArray(), childColumns.ToArray(), true);
+                dataRelation.Nested = true;
+                resultSet.Relations.Add(dataRelation);
             }
 
             XDocument doc = XDocument.Parse(resultSet.GetXml());
