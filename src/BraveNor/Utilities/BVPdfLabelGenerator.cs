@@ -559,12 +559,12 @@ namespace BraveNor.Utilities
             string resultHTML = htmlTemplate;
 
             string fileName = string.Empty;
-            string templatePath = string.Empty;
+            string barcodePath = string.Empty;
             string imagePath = string.Empty;
             foreach (ObjectTagValue ot in objectTagValueList)
             {
                 fileName = string.Empty;
-                templatePath = string.Empty;
+                barcodePath = string.Empty;
                 imagePath = string.Empty;
                 switch (ot.Tag)
                 {
@@ -575,114 +575,114 @@ namespace BraveNor.Utilities
                         // A GUID file name prevents clashes between copies and between concurrent
                         // calls. The placeholder becomes a local file path that XMLWorker loads as
                         // an image.
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr.Save(templatePath, ImageFormat.Gif);
+                        imGr.Save(barcodePath, ImageFormat.Gif);
                         imGr.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
                         // The path is recorded so ClearTemp can delete it later.
-                        generatedBarcodes.Add(templatePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode901":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr1 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr1.Save(templatePath, ImageFormat.Gif);
+                        imGr1.Save(barcodePath, ImageFormat.Gif);
                         imGr1.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode902":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr2 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr2.Save(templatePath, ImageFormat.Gif);
+                        imGr2.Save(barcodePath, ImageFormat.Gif);
                         imGr2.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode903":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr3 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr3.Save(templatePath, ImageFormat.Gif);
+                        imGr3.Save(barcodePath, ImageFormat.Gif);
                         imGr3.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode904":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr4 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr4.Save(templatePath, ImageFormat.Gif);
+                        imGr4.Save(barcodePath, ImageFormat.Gif);
                         imGr4.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode1":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode1 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode1.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode1.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode1.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode2":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode2 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode2.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode2.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode2.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode3":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode3 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode3.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode3.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode3.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode4":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode4 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode4.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode4.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode4.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "BVLogo":
                         // Logo images are looked up as "<value>.gif" in the logo folder. A missing
@@ -777,124 +777,124 @@ namespace BraveNor.Utilities
             string resultHTML = htmlTemplateToUse;
 
             string fileName = string.Empty;
-            string templatePath = string.Empty;
+            string barcodePath = string.Empty;
             string imagePath = string.Empty;
             foreach (ObjectTagValue ot in objectTagValueList)
             {
                 fileName = string.Empty;
-                templatePath = string.Empty;
+                barcodePath = string.Empty;
                 imagePath = string.Empty;
                 switch (ot.Tag)
                 {
                     case "Barcode90":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr.Save(templatePath, ImageFormat.Gif);
+                        imGr.Save(barcodePath, ImageFormat.Gif);
                         imGr.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode901":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr1 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr1.Save(templatePath, ImageFormat.Gif);
+                        imGr1.Save(barcodePath, ImageFormat.Gif);
                         imGr1.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode902":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr2 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr2.Save(templatePath, ImageFormat.Gif);
+                        imGr2.Save(barcodePath, ImageFormat.Gif);
                         imGr2.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode903":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr3 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr3.Save(templatePath, ImageFormat.Gif);
+                        imGr3.Save(barcodePath, ImageFormat.Gif);
                         imGr3.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode904":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr4 = GenerateBarcodePDFCode39Image(ot.Value, "Vertical");
                         //Temperary will save the image file in temporary folder
-                        imGr4.Save(templatePath, ImageFormat.Gif);
+                        imGr4.Save(barcodePath, ImageFormat.Gif);
                         imGr4.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode1":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode1 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode1.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode1.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode1.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode2":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode2 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode2.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode2.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode2.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode3":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode3 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode3.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode3.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode3.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "Barcode4":
                         fileName = Guid.NewGuid().ToString();
-                        templatePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
+                        barcodePath = Path.Combine(tempFilePath, string.Format("{0}.gif", fileName));
 
                         var imGr_Barcode4 = GenerateBarcodePDFCode39Image(ot.Value);
                         //Temperary will save the image file in temporary folder
-                        imGr_Barcode4.Save(templatePath, ImageFormat.Gif);
+                        imGr_Barcode4.Save(barcodePath, ImageFormat.Gif);
                         imGr_Barcode4.Dispose();
-                        resultHTML = resultHTML.Replace("#" + ot.Tag, templatePath);
-                        generatedBarcodes.Add(templatePath);
+                        resultHTML = resultHTML.Replace("#" + ot.Tag, barcodePath);
+                        generatedBarcodes.Add(barcodePath);
                         break;
                     case "BVLogo":
                         imagePath = Path.Combine(bvlogoPath, string.Format("{0}.gif", ot.Value));
