@@ -367,14 +367,14 @@ namespace BraveNor.Utilities
                             return;
                         }
                         localDoc.Close();
-                        byte[] tb = localStream.ToArray();
+                        byte[] pdfBytes = localStream.ToArray();
                         // A record whose PDF comes out empty is not stored, so it is left out of
                         // the merged result.
-                        if (tb != null && tb.Length > 0)
+                        if (pdfBytes != null && pdfBytes.Length > 0)
                         {
                             // If the same value appears twice, only the first rendering is stored.
                             // The merge loop will still append it once for each occurrence.
-                            byteList.TryAdd(val, tb);
+                            byteList.TryAdd(val, pdfBytes);
                         }
                     }
                 });
