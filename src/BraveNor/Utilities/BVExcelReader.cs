@@ -127,38 +127,38 @@ namespace BraveNor.Utilities
 
             // Start at the root, find the ss:Worksheet the ss:Table the ss:Row
             XmlElement root = doc.DocumentElement;
-            XmlElement xRow = (XmlElement)root.SelectSingleNode("//ss:Worksheet/ss:Table", ns);
-            if (xRow == null)
+            XmlElement xTable = (XmlElement)root.SelectSingleNode("//ss:Worksheet/ss:Table", ns);
+            if (xTable == null)
                 return null;
 
-            XmlNodeList xRowList = xRow.SelectNodes("ss:Row", ns);
+            XmlNodeList xRowList = xTable.SelectNodes("ss:Row", ns);
             int rowCount = -1;
-            int maxCol = 0;
+            int colIndex = 0;
             Dictionary<int, string> dictColName = new Dictionary<int, string>();
             foreach (XmlElement row in xRowList)
             {
 
                 XmlNodeList xCellList = row.SelectNodes("ss:Cell", ns);
-                maxCol = 0;
+                colIndex = 0;
                 foreach (XmlElement cell in xCellList)
                 {
                     // A cell after an empty one, header or data, carries its column in ss:Index.
                     if (cell.Attributes["ss:Index"] != null)
                     {
-                        maxCol = int.Parse(cell.Attributes["ss:Index"].InnerText) - 1;
+                        colIndex = int.Parse(cell.Attributes["ss:Index"].InnerText) - 1;
                     }
                     if (rowCount == -1)
                     {
                         // A repeated header text names one column.
                         if (!dictColName.ContainsValue(cell.InnerText))
                             dt.Columns.Add(cell.InnerText);
-                        dictColName[maxCol++] = cell.InnerText;
+                        dictColName[colIndex++] = cell.InnerText;
 
                     }
                     else
                     {
                         // A cell with no header cell above it has no column name, and SetCol leaves it out.
-                        dictColName.TryGetValue(maxCol++, out string colName);
+                        dictColName.TryGetValue(colIndex++, out string colName);
                         SetCol(dt, rowCount, colName, cell.InnerText, typeof(string));
 
                     }
