@@ -55,8 +55,8 @@ namespace DralaNo
                 stringBuilder.AppendLine(headerLine.ToString());
 
                 //Loop through again to print out the data
-                var objectList = listToExport.FirstOrDefault();
-                properties = objectList.GetType().GetProperties();
+                var firstItem = listToExport.FirstOrDefault();
+                properties = firstItem.GetType().GetProperties();
 
                 //We will now loop through each object in the entire list
                 foreach (var item in listToExport)
