@@ -237,13 +237,13 @@ namespace BraveNor.Utilities
             set { dataType = value; }
         }
 
-        int? searcgMode;
+        int? searchMode;
         public int? SearchMode
         {
-            get { return searcgMode; }
+            get { return searchMode; }
             set
             {
-                searcgMode = value;
+                searchMode = value;
                 OnPropertyChanged("SearchMode");
             }
         }
