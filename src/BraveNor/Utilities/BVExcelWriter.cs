@@ -122,13 +122,13 @@ namespace BraveNor.Utilities
 
             foreach (DataRow row in dt.Rows)
             {
-                int cellIndex1 = 0;
+                int rowCellIndex = 0;
                 WorksheetRow dataRow = dataWoksheet.Rows[rowIndex];
 
                 foreach (object cell in row.ItemArray)
                 {
-                    SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], cell.ToString(), "General", null);
-                    cellIndex1++;
+                    SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], cell.ToString(), "General", null);
+                    rowCellIndex++;
                 }
 
                 rowIndex++;
@@ -146,32 +146,32 @@ namespace BraveNor.Utilities
             dataWorkbook.SetCurrentFormat(format == ExcelWorkbookFormat.Excel2007 ? WorkbookFormat.Excel2007 : WorkbookFormat.Excel97To2003);
             int cellIndex = 0;
             int rowIndex = 1;
-                int cellIndex1 = 0;
+                int rowCellIndex = 0;
             WorksheetRow dataRow = dataWoksheet.Rows[rowIndex];
             if (isHeaderVertical!=null) {
                 foreach (KeyValuePair<string,string> element in headers)
                 {
                     if (isHeaderVertical == true)
                     {
-                        cellIndex1 = 0;
+                        rowCellIndex = 0;
                     }
                     else
                     {
                         rowIndex = 1;
                 }
                     dataRow = dataWoksheet.Rows[rowIndex];
-                    SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], element.Key, "General", null);
+                    SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], element.Key, "General", null);
                     if (isHeaderVertical == true)
                     {
-                        cellIndex1++;
+                        rowCellIndex++;
                         }
                     else
                     {
                         rowIndex++;
                 }
                     dataRow = dataWoksheet.Rows[rowIndex];
-                    SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], element.Value, "General", null);
-                    cellIndex1++;
+                    SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], element.Value, "General", null);
+                    rowCellIndex++;
                     rowIndex++;
                 }
             }
@@ -186,13 +186,13 @@ namespace BraveNor.Utilities
             {
                 i++;
                     dataRow = dataWoksheet.Rows[rowIndex];
-                    SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], element.Key, "General", null);
-                    cellIndex1++;
-                    SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], element.Value, "General", null);
-                    cellIndex1 += 2;
+                    SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], element.Key, "General", null);
+                    rowCellIndex++;
+                    SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], element.Value, "General", null);
+                    rowCellIndex += 2;
                     if (i % 2 == 0)
                     {
-                        rowIndex++; cellIndex1 = 0;
+                        rowIndex++; rowCellIndex = 0;
                     }
             }
             }
@@ -208,12 +208,12 @@ namespace BraveNor.Utilities
 
             foreach (DataRow row in dt.Rows)
             {
-                cellIndex1 = 0;
+                rowCellIndex = 0;
                 dataRow = dataWoksheet.Rows[rowIndex];
                 foreach (object cell in row.ItemArray)
                 {
-                    SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], cell.ToString(), "General", null);
-                    cellIndex1++;
+                    SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], cell.ToString(), "General", null);
+                    rowCellIndex++;
                 }
 
                 rowIndex++;
@@ -223,7 +223,7 @@ namespace BraveNor.Utilities
 
             rowIndex++;
             int footerRowIndex = rowIndex;
-            cellIndex1 = 0;
+            rowCellIndex = 0;
 
             if (isFooterVertical != null)
             {
@@ -231,26 +231,26 @@ namespace BraveNor.Utilities
                 {
                     if (isFooterVertical == true)
                     {
-                        cellIndex1 = 0;
+                        rowCellIndex = 0;
                     }
                     else
                     {
                         rowIndex = footerRowIndex;
                     }
                     dataRow = dataWoksheet.Rows[rowIndex];
-                    SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], element.Key, "General", null);
+                    SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], element.Key, "General", null);
 
                     if (isFooterVertical == true)
                     {
-                        cellIndex1+=2;
+                        rowCellIndex+=2;
                     }
                     else
                     {
                         rowIndex++;
                     }
                     dataRow = dataWoksheet.Rows[rowIndex];
-                    SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], element.Value, "General", null);
-                    cellIndex1++;
+                    SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], element.Value, "General", null);
+                    rowCellIndex++;
                
                     rowIndex += 2;
                 }
@@ -276,13 +276,13 @@ namespace BraveNor.Utilities
 
             foreach (DataRow row in dt.Rows)
             {
-                int cellIndex1 = 0;
+                int rowCellIndex = 0;
                 WorksheetRow dataRow = dataWoksheet.Rows[rowIndex];
 
                 foreach (object cell in row.ItemArray)
                 {
-                    SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], cell.ToString(), "General", null);
-                    cellIndex1++;
+                    SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], cell.ToString(), "General", null);
+                    rowCellIndex++;
                 }
 
                 rowIndex++;
@@ -315,19 +315,19 @@ namespace BraveNor.Utilities
                     string line;
                     while ((line = reader.ReadLine()) != null)
                     {
-                        int cellIndex1 = 0;
+                        int rowCellIndex = 0;
                         dataRow = dataWoksheet.Rows[rowIndex];
                         string[] vals = line.Split(',');
                         if (vals.Length == 1)
                         {
-                            if (vals[0] == string.Empty) SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], vals[0], string.Empty, align);
-                            else SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], vals[0], "wrap", align);
+                            if (vals[0] == string.Empty) SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], vals[0], string.Empty, align);
+                            else SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], vals[0], "wrap", align);
                         }
                         else
                             foreach (string val in vals)
                             {
-                                SetCellValue(dataWoksheet, dataRow.Cells[cellIndex1], val, string.Empty, align);
-                                cellIndex1++;
+                                SetCellValue(dataWoksheet, dataRow.Cells[rowCellIndex], val, string.Empty, align);
+                                rowCellIndex++;
                             }
                         rowIndex++;
                     }
