@@ -383,9 +383,9 @@ namespace BraveNor.Utilities
                         }
                     }
 
-                    for (int i = 0; i < numbr.ToString().Trim().Length; i++)
+                    for (int i = 0; i < numbr.Trim().Length; i++)
                     {
-                        if (numbr.ToString().Substring(i, 1) == ".")
+                        if (numbr.Substring(i, 1) == ".")
                         {
                             format += ".";
                         }
