@@ -250,11 +250,11 @@ namespace BraveNor.Utilities.CustomControls
                 filterIconBorder.MouseLeave += FilterIconBorder_MouseLeave;
             }
 
-            if (GetTemplateChild("PART_ClearFilterIconBorder") is Border cleaFilterIconBorder)
+            if (GetTemplateChild("PART_ClearFilterIconBorder") is Border clearFilterIconBorder)
             {
-                cleaFilterIconBorder.MouseLeftButtonDown += ClearFilterIconBorder_MouseLeftButtonDown;
-                cleaFilterIconBorder.MouseLeftButtonUp += ClearFilterIconBorder_MouseLeftButtonUp;
-                cleaFilterIconBorder.MouseLeave += ClearFilterIconBorder_MouseLeave;
+                clearFilterIconBorder.MouseLeftButtonDown += ClearFilterIconBorder_MouseLeftButtonDown;
+                clearFilterIconBorder.MouseLeftButtonUp += ClearFilterIconBorder_MouseLeftButtonUp;
+                clearFilterIconBorder.MouseLeave += ClearFilterIconBorder_MouseLeave;
             }
         }
 
