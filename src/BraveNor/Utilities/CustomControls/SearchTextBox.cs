@@ -160,7 +160,7 @@ namespace BraveNor.Utilities.CustomControls
         {
             // Return is consumed here and base.OnKeyDown is skipped, so the base TextBox never
             // sees it.
-            if (e.Key == System.Windows.Input.Key.Return || e.Key == System.Windows.Input.Key.Return)
+            if (e.Key == System.Windows.Input.Key.Return || e.Key == System.Windows.Input.Key.Enter)
             {
                 // The command runs before the routed event. The command receives Text, and the
                 // event carries no text.
