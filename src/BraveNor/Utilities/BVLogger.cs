@@ -109,22 +109,22 @@ namespace BraveNor.Utilities
         #region helper methods
         public static void LogInformation(string diagnostic, string action, int eventId)
         {
-            Write(_sourceName, EventLogEntryType.Information, LogBVLevel.AlwaysLog, eventId, @diagnostic, @action);
+            Write(_sourceName, EventLogEntryType.Information, LogBVLevel.AlwaysLog, eventId, diagnostic, action);
         }
 
         public static void LogInformation( string diagnostic, LogBVLevel level, string action, int eventId)
         {
-            Write(_sourceName, EventLogEntryType.Information, level, eventId, @diagnostic, @action);
+            Write(_sourceName, EventLogEntryType.Information, level, eventId, diagnostic, action);
         }
 
         public static void LogWarning(string message, string diagnostic, int eventId )
         {
-            Write(_sourceName, EventLogEntryType.Warning, LogBVLevel.AlwaysLog, eventId, @message, @diagnostic);
+            Write(_sourceName, EventLogEntryType.Warning, LogBVLevel.AlwaysLog, eventId, message, diagnostic);
         }
 
         public static void LogWarning(string message, LogBVLevel level, string diagnostic, int eventId)
         {
-            Write(_sourceName, EventLogEntryType.Warning, level, eventId, @message, @diagnostic);
+            Write(_sourceName, EventLogEntryType.Warning, level, eventId, message, diagnostic);
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace BraveNor.Utilities
             string eventSource = _sourceName;
             GetEventSourceAndEventId(e, ref eventSource, ref eventId);
 
-            Write(eventSource, EventLogEntryType.Error, LogBVLevel.AlwaysLog, eventId, @message, e.ToString());
+            Write(eventSource, EventLogEntryType.Error, LogBVLevel.AlwaysLog, eventId, message, e.ToString());
         }
 
         public static void LogException(string message, string diagnostic, Exception e)
@@ -148,8 +148,8 @@ namespace BraveNor.Utilities
 
             // Writes two entries under the same id: the message as Error, then the exception text
             // and diagnostic as FailureAudit.
-            Write(eventSource, EventLogEntryType.Error, LogBVLevel.AlwaysLog, eventId, @message, "See following message.");
-            Write(eventSource, EventLogEntryType.FailureAudit, LogBVLevel.AlwaysLog, eventId, @e.ToString(), diagnostic);
+            Write(eventSource, EventLogEntryType.Error, LogBVLevel.AlwaysLog, eventId, message, "See following message.");
+            Write(eventSource, EventLogEntryType.FailureAudit, LogBVLevel.AlwaysLog, eventId, e.ToString(), diagnostic);
         }
 
         /// <summary>
