@@ -56,7 +56,6 @@ namespace DralaNo
         /// <returns></returns>
         public static string ConvertExcelFileIntoCSVIncludingEmptyCells(string filepath, string seperateChar = ",")
         {
-            List<string> fileBackToMongoDBString = new List<string>();
 
             Workbook wb = Workbook.Load(filepath);
 
@@ -113,7 +112,6 @@ namespace DralaNo
         /// <returns></returns>
         public static string ConvertExcelFileIntoWithScanOption(string filepath, string seperateChar = ",", bool willExportToFile = false)
         {
-            List<string> fileBackToMongoDBString = new List<string>();
             Workbook wb = Workbook.Load(filepath);
             StringBuilder currentWholeStringBuilder = new StringBuilder();
             // A non-comma separator adds a "sep=" first line, which Excel reads as the delimiter
@@ -182,7 +180,6 @@ namespace DralaNo
         /// </summary>
         public static string ConvertExcelFileIntoCSV(string filepath, string seperateChar = ",", bool willExportToFile = false)
         {
-            List<string> fileBackToMongoDBString = new List<string>();
             Workbook wb = Workbook.Load(filepath);
             StringBuilder currentWholeStringBuilder = new StringBuilder();
             if (seperateChar != ",")

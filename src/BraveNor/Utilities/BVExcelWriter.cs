@@ -400,7 +400,6 @@ namespace BraveNor.Utilities
             {
                 cell.Value = "";
                 int rowIndex = cell.RowIndex;
-                int colIndex = cell.ColumnIndex;
                 sheet.MergedCellsRegions.Add(rowIndex, 0, rowIndex, 11).Value = value;
                 align = "LEFT";
             }
