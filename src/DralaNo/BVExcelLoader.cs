@@ -20,7 +20,7 @@ namespace DralaNo
         /// <returns></returns>
         public static List<string> LoadExcelFile(string filepath)
         {
-            List<string> fileBackToMongoDBString = new List<string>();
+            List<string> cellValues = new List<string>();
             Workbook wb = Workbook.Load(filepath);
 
             foreach (Worksheet excelSheet in wb.Worksheets)
@@ -36,14 +36,14 @@ namespace DralaNo
                             string cellValue = dataCell.Value?.ToString();
                             if (!string.IsNullOrEmpty(cellValue))
                             {
-                                fileBackToMongoDBString.Add(cellValue);
+                                cellValues.Add(cellValue);
                             }
                         }
                     }
                 }
             }
 
-            return fileBackToMongoDBString;
+            return cellValues;
         }
 
 
