@@ -333,12 +333,18 @@ namespace BraveNor.Utilities
 
                         XMLWorkerHelper xHelper = XMLWorkerHelper.GetInstance();
                         List<ObjectTagValue> objTagValues = objectTagValues.Where(f => f.BelongsTo == labelFor && f.UniqueRecordID == val).ToList<ObjectTagValue>();
+                        // A value with no tag values has no pages, and closing its document would
+                        // throw, so it is left out here.
+                        if (objTagValues.Count == 0)
+                        {
+                            return;
+                        }
                         SampleProductHazard sampleProductHazard = null;
                         if (includeHazard)
                         {
                             // Hazards are still looked up by RecordID, which is taken from the
                             // record's first tag value.
-                            string recordID = objTagValues.FirstOrDefault()?.RecordID;
+                            string recordID = objTagValues.FirstOrDefault().RecordID;
                             sampleProductHazard = sampleProductHazards.FirstOrDefault(f => f.BelongsTo == labelFor && f.RecordID == recordID);
                         }
                         if (objTagValues != null && objTagValues.Count > 0)
@@ -359,12 +365,6 @@ namespace BraveNor.Utilities
                                     localDoc.NewPage();
                                 }
                             }
-                        }
-                        // A value with no tag values has no pages, and closing its document would
-                        // throw, so it is left out here.
-                        if (objTagValues.Count == 0)
-                        {
-                            return;
                         }
                         localDoc.Close();
                         byte[] pdfBytes = localStream.ToArray();
