@@ -55,8 +55,6 @@ namespace DralaNo
                 stringBuilder.AppendLine(headerLine.ToString());
 
                 //Loop through again to print out the data
-                var firstItem = listToExport.FirstOrDefault();
-                properties = firstItem.GetType().GetProperties();
 
                 //We will now loop through each object in the entire list
                 foreach (var item in listToExport)
@@ -152,8 +150,6 @@ namespace DralaNo
                 stringBuilder.AppendLine(headerLine.ToString());
 
                 //Loop through again to print out the data
-
-                properties = fakeObject.GetType().GetProperties();
 
                 //We will now loop through each object in the entire list
                 foreach (var item in listToExport)
